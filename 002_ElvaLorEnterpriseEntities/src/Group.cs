@@ -1,0 +1,36 @@
+using System.Linq;
+using System.Xml.Serialization;
+using ElvaLor.Enterprise.Framework;
+
+namespace ElvaLor.Enterprise.Entities
+{
+    /// <summary>
+    /// Group whose name lives in the XML stored in Data.
+    /// </summary>
+    public class Group
+    {
+        public int Id { get; set; }
+
+        /// <summary>
+        /// Each read parses Data in full and returns the first named group; a null Data gives null,
+        /// and no named groups makes First throw.
+        /// </summary>
+        public string Name
+        {
+            get
+            {
+                if (Data != null)
+                {
+                    var name = Xml<Storage>.FromString(Data);
+                    name.SetLogicalConnections();
+                    name.CreateAceOrderInAcls();
+                    return name.NamedGroups.First().Name;
+                }
+                return null;
+            }
+        }
+
+        [XmlIgnore]
+        public string Data { get; set; }
+    }
+}

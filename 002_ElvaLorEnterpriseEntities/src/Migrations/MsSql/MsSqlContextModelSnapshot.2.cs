@@ -1,0 +1,13 @@
+using ElvaLor.Enterprise.Entities;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using ElvaLor.Enterprise.Entities.Dal.MsSql;
+
+#nullable disable
+
+namespace ElvaLor.Enterprise.Entities.Migrations.MsSql
+{
+    partial class MsSqlContextModelSnapshot : ModelSnapshot
+    {
+    }
+}
