@@ -1,4 +1,3 @@
-using ElvaLor.Enterprise.Framework.CommonApi;
 using System;
 using System.IO;
 using System.Linq;

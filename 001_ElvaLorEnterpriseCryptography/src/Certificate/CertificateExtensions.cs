@@ -10,6 +10,7 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using X509Extension = System.Security.Cryptography.X509Certificates.X509Extension;
 
 namespace ElvaLor.Enterprise.Cryptography.Certificate
 {

@@ -1,0 +1,8 @@
+namespace ElvaLor.Enterprise.Framework.Server
+{
+    public enum TrueFalseFlag
+    {
+        False = 0,
+        True = 1
+    }
+}
