@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Microsoft.EntityFrameworkCore;
 using NLog;
-using ElvaLor.Enterprise.Framework.Server.Configuration;
+using static ElvaLor.Enterprise.Framework.Server.Configuration;
 
 namespace ElvaLor.Enterprise.Entities
 {

@@ -2,7 +2,7 @@ using Microsoft.EntityFrameworkCore;
 using NLog;
 using ElvaLor.Enterprise.Framework;
 using ElvaLor.Enterprise.Framework.Server;
-using ElvaLor.Enterprise.Framework.Server.Configuration;
+using static ElvaLor.Enterprise.Framework.Server.Configuration;
 using ElvaLor.Enterprise.Entities.Properties;
 using System;
 using System.Linq;

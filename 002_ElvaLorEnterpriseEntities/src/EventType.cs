@@ -42,6 +42,10 @@ namespace ElvaLor.Enterprise.Entities
     {
         DLP_ScreensUpload = 0,
         DLP_ShadowCopyUpload,
-        SW_ProfileInfoUpload
+        SW_ProfileInfoUpload,
+
+        DlpScreensUpload = DLP_ScreensUpload,
+        DlpShadowUpload = DLP_ShadowCopyUpload,
+        SwProfileInfoUpload = SW_ProfileInfoUpload
     }
 }

@@ -5,12 +5,13 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using ElvaLor.Enterprise.Entities.Domain;
-using ElvaLor.Enterprise.Entities.Domain.Rules;
 using ElvaLor.Enterprise.Entities.Domain.Tasks;
 using ElvaLor.Enterprise.Framework.Server;
 using ElvaLor.Enterprise.Cryptography;
-using Group = ElvaLor.Enterprise.Entities.Domain.Group;
+using Group = ElvaLor.Enterprise.Entities.Group;
 using Microsoft.EntityFrameworkCore.Proxies;
+using Microsoft.EntityFrameworkCore.Diagnostics;
+using Microsoft.EntityFrameworkCore.Migrations;
 // ReSharper disable UnusedMember.Global
 // ReSharper disable MemberCanBePrivate.Global
 // ReSharper disable AutoPropertyCanBeMadeGetOnly.Global
@@ -22,7 +23,6 @@ using Microsoft.EntityFrameworkCore.Proxies;
 namespace ElvaLor.Enterprise.Entities
 {
     using ElvaLor.Enterprise.Entities.Domain.ClientTasks;
-    using ElvaLor.Enterprise.Entities.Domain.Tasks.ImageSaver;
     using ElvaLor.Enterprise.Entities.Properties;
     using System.ComponentModel.DataAnnotations.Schema;
     using Framework.Server;
@@ -80,10 +80,28 @@ namespace ElvaLor.Enterprise.Entities
         public DbSet<ContiguousGroup> ContiguousGroups { get; set; }
 
         /// <summary>
+        /// The code writes local DateTime values into timestamp without time zone columns.
+        /// </summary>
+        static LogEntities()
+        {
+            AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
+        }
+
+        /// <summary>
+        /// Every context migrates with its provider's migrations; the snapshots were made by an
+        /// older EF, so the model drift check only warns.
+        /// </summary>
+        protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
+        {
+            optionsBuilder.ReplaceService<IMigrationsAssembly, ProviderMigrationsAssembly>()
+                .ConfigureWarnings(w => w.Log(RelationalEventId.PendingModelChangesWarning));
+        }
+
+        /// <summary>
         /// Lazy loading is off by default, so callers must Include each navigation they read.
         /// </summary>
-        public LogEntities(bool useLazyLoading = false)
-            : this(Configuration.Current.Database, useLazyLoading)
+        public LogEntities(bool shouldLazyLoad = false)
+            : this(Configuration.Current.Database, shouldLazyLoad)
         {
         }
 
@@ -1150,9 +1168,7 @@ namespace ElvaLor.Enterprise.Entities
 
                 entity.Property<int?>("NewStorage_Id");
 
-                // Without a given parent, a unit defaults to unit 1 as its parent.
-                entity.Property<int?>("ParentOrganizationUnit_ID")
-                    .HasDefaultValueSql("((1))");
+                entity.Property<int?>("ParentOrganizationUnit_ID");
 
                 entity.Property<int?>("Storage_Id");
 

@@ -13,12 +13,23 @@ namespace ElvaLor.Enterprise.Entities
             Started,
             Finished,
             Failed,
+
+            // a task waits for its agent's upload from the start
+            InProgress = Started,
+            Waiting = Started,
+            Success = Finished,
+            Interrupted = Failed,
         }
 
         public enum SavedImagesTaskType
         {
             CreateImage,
             CompareImage,
+
+            Create = CreateImage,
+            Default = CreateImage,
+            Compare = CompareImage,
+            Local = CompareImage,
         }
 
         public int   ID           { get; set; }

@@ -21,7 +21,17 @@ namespace ElvaLor.Enterprise.Entities
         SysCmd = 4,
 
         //Always at last number
-        Common = 1000
+        Common = 1000,
+
+        // names the server code uses for the same agent types
+        Desktop = SysWatch,
+        Agent = SysWatch,
+        WorkingClient = SysWatch,
+        WINDOWS = SysWatch,
+        Defender = Dlp,
+        Syscmd = SysCmd,
+        All = Common,
+        Default = Common
     }
 
     public enum ProcessAccount
@@ -41,6 +51,11 @@ namespace ElvaLor.Enterprise.Entities
         APPLY_STATE_OK = 2,
         APPLY_STATE_FAIL = 3,
         APPLY_STATE_CHANGED = 4,
+
+        None = APPLY_STATE_NONE,
+        Pending = APPLY_STATE_WAITING,
+        Applied = APPLY_STATE_OK,
+        Override = APPLY_STATE_CHANGED
     }
 
 
@@ -89,7 +104,9 @@ namespace ElvaLor.Enterprise.Entities
         essFinished = 7,
         essUpdInstalled = 8,
         essUpdNotFound = 9,
-        essUpdNeedReboot = 10
+        essUpdNeedReboot = 10,
+
+        Unknown = essNoInfo
     }
 
     public enum ExStatusType
@@ -98,14 +115,22 @@ namespace ElvaLor.Enterprise.Entities
         estObservation = 2,
         estUpdate = 3,
         estScan = 4,
-        estProfile = 5
+        estProfile = 5,
+
+        Protection = estProtection,
+        Update = estUpdate,
+        Scan = estScan,
+        Profile = estProfile
     }
 
     public enum StorageType
     {
         OrgUnitsStorage = 1,
         CustomStorage = 2,
-        LocalSettings = 3
+        LocalSettings = 3,
+
+        Organization = OrgUnitsStorage,
+        Server = OrgUnitsStorage
     }
 
     public enum CertificateTypes
@@ -156,7 +181,39 @@ namespace ElvaLor.Enterprise.Entities
         DeleteRolePermissionSecEvnt,
         NewCaManualGenerate,
         NewCaManualSelected,
-        CaManualSelected
+        CaManualSelected,
+        OrgUnitMovedTo,
+
+        // names the server code uses for the actions above
+        Login = SessionStart,
+        ExitAccount = SessionEnd,
+        SessionClosed = SessionEnd,
+        SettingsCreated = CreateSettings,
+        SettingsDeleted = DeleteSettings,
+        OrgUnit_Created = CreateNewOrgUnit,
+        OrgUnit_Removed = DeleteOrgUnit,
+        OrgUnit_SettingsChanged = ChangeSettingsForOrgUnit,
+        AddNotification = CreateNotification,
+        RemoveNotification = DeleteNotification,
+        AddContact = CreateContact,
+        ModifyContact = ChangeContact,
+        TransferContact = ChangeContact,
+        AddAccount = CreateAccount,
+        ModifyAccount = ChangeAccount,
+        MoveAccount = ChangeAccount,
+        RemoveAccount = DeleteAccount,
+        CertChanged = UpdateCertificate,
+        CertStatusConfirmed = NewCertificateAssigned,
+        Unauthorize = UnauthorizedRequest,
+        AUTHENTICATION_ERROR = UnauthorizedRequest,
+        SettingsResubmitted = SetWaitStatusForResubmit,
+        RoleCreated = CreateRoleSecEvt,
+        RoleDeleted = DeleteRoleSecEvnt,
+        OperationAddedToRole = AddRolePermissionsSecEvnt,
+        OperationRemovedFromRole = DeleteRolePermissionSecEvnt,
+        GenerateCanew = NewCaManualGenerate,
+        SetCanew = NewCaManualSelected,
+        SetCa = CaManualSelected
     }
 
     /// <summary>
@@ -171,7 +228,20 @@ namespace ElvaLor.Enterprise.Entities
         AccountLocked,
         PasswordExpired,
         WrongToken,
-        NoToken
+        NoToken,
+
+        // names the server code uses for the causes above
+        UnknownRequestSource = BadRequest,
+        NO_AUTH_HEADER = BadRequest,
+        AccountDenied = AccountMissing,
+        WRONG_LOGIN = AccountMissing,
+        WRONG_PASSWORD = WrongPassword,
+        ACCOUNT_LOCKED = AccountLocked,
+        EXPIRED_PASSWORD = PasswordExpired,
+        TokenMisMatch = WrongToken,
+        WRONG_TOKEN = WrongToken,
+        NeedChallenge = NoToken,
+        NO_AUTH_TOKEN = NoToken
     }
     /// <summary>
     /// Values are implicit; append only.

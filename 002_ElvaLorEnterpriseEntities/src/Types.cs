@@ -180,4 +180,25 @@ namespace ElvaLor.Enterprise.Entities
         string CompatibleID { get; set; }
         int Permission { get; set; }
     }
+
+    /// <summary>
+    /// Key of a file rule.
+    /// </summary>
+    public interface IFileKey : IKeyWithOcd
+    {
+    }
+
+    /// <summary>
+    /// Key of a registry rule.
+    /// </summary>
+    public interface IRegitryKey : IKeyWithOcd
+    {
+    }
+
+    /// <summary>
+    /// Key of an image load rule.
+    /// </summary>
+    public interface ILoadImageKey : IKeyWithName
+    {
+    }
 }

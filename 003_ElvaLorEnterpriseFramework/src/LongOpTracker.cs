@@ -215,7 +215,11 @@ namespace ElvaLor.Enterprise.Framework
 
             trs_InProgress,
 
-            trs_Finished
+            trs_Finished,
+
+            Finished = trs_Finished,
+            Executed = trs_Finished,
+            Completed = trs_Finished
         }
 
         public bool IsComplete;

@@ -46,7 +46,7 @@ namespace ElvaLor.Enterprise.Server
 
                 int? heartbeat =
                     clientInfo.Client.OrganizationUnit.NewStorage.GetStorage()
-                        .GetSetting<int?>(Resources.Heartbeat);
+                        .GetSetting<int?>(Resources.Heartbeat, ClientType.Common);
 
                 void UpdateClientInfo(string status, int eventId)
                 {
@@ -55,7 +55,7 @@ namespace ElvaLor.Enterprise.Server
                     {
                         Event e = new Event
                         {
-                            Disc = EventType.ClientStatusChanged.ToString(),
+                            Disc = EventType.StatusEvent.ToString(),
                             ClientID = clientInfo.Client.ID,
                             OccurrenceTime = utcTime,
                             StartTime = utcTime,

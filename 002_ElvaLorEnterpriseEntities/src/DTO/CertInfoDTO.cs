@@ -72,7 +72,9 @@ namespace ElvaLor.Enterprise.Entities.DTO
             Bad,
             Old,
             Valid,
-            Other
+            Other,
+
+            VALID = Valid
         }
     }
 }

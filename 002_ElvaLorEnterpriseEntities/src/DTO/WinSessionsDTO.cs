@@ -10,7 +10,10 @@ namespace ElvaLor.Enterprise.Entities.DTO
     {
         Login = 1,
         Heartbeat = 2,
-        Logout = 3
+        Logout = 3,
+
+        LOGON = Login,
+        LOCK = Heartbeat
     }
 
     public class WinSessionsDTO

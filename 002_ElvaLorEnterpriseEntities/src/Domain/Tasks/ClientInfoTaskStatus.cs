@@ -58,7 +58,12 @@ namespace ElvaLor.Enterprise.Entities.Domain.Tasks
         /// Set by ClientTask.UpdateStatus for subtasks of rejected clients.
         /// </summary>
         [XmlEnum("8")]
-        CompleteError = 8
+        CompleteError = 8,
+
+        Waiting = Pending,
+        Initialized = Starting,
+        Processing = InProcess,
+        Finished = Completed
     }
 
 }

@@ -4,7 +4,7 @@ using Microsoft.Extensions.Logging;
 using NLog;
 using ElvaLor.Enterprise.Entities;
 using ElvaLor.Enterprise.Framework.Server;
-using ElvaLor.Enterprise.Framework.Server.Configuration;
+using static ElvaLor.Enterprise.Framework.Server.Configuration;
 
 // ReSharper disable CheckNamespace
 namespace ElvaLor.ClassesExtensions

@@ -1,7 +1,6 @@
 using ElvaLor.Enterprise.Entities;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
-using ElvaLor.Enterprise.Entities.Dal.MsSql;
 
 #nullable disable
 
