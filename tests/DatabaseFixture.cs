@@ -1,15 +1,16 @@
 using System;
 using ElvaLor.Enterprise.Entities;
 using ElvaLor.Enterprise.Framework.Server;
-using Microsoft.EntityFrameworkCore;
+using System.Runtime.CompilerServices;
+using ElvaLor.Enterprise.Server;
 using Npgsql;
 using Xunit;
 
 namespace ElvaLor.Enterprise.Tests
 {
     /// <summary>
-    /// A fresh PostgreSQL database (the role and server that .ci/run sets up), created the way the
-    /// service does it when the database cannot be reached: migrated, then seeded.
+    /// A fresh PostgreSQL database (the role and server that .ci/run sets up), created by the
+    /// service's own path for a database it cannot reach: migrated, then seeded.
     /// </summary>
     public class DatabaseFixture
     {
@@ -21,6 +22,8 @@ namespace ElvaLor.Enterprise.Tests
 
         public DatabaseFixture()
         {
+            // LogEntities sets Npgsql's timestamp switch, which counts only before Npgsql's first use.
+            RuntimeHelpers.RunClassConstructor(typeof(LogEntities).TypeHandle);
             var builder = new NpgsqlConnectionStringBuilder(ConnectionString);
             string database = builder.Database;
             builder.Database = "postgres";
@@ -38,16 +41,7 @@ namespace ElvaLor.Enterprise.Tests
                 config.Database = new Configuration.DatabaseConf { SqlProvider = SqlProvider.PostgreSQL, ConnectionString = ConnectionString };
             }
 
-            using var context = new LogEntities(shouldLazyLoad: false);
-            if (!context.Database.CanConnect())
-            {
-                context.Database.SetCommandTimeout(600);
-                context.Database.Migrate();
-                var seed = new Seeder();
-                seed.SeedRoles(context);
-                seed.Seed(context);
-                context.SaveChanges();
-            }
+            WinService.IsDatabaseOnTime(null);
         }
     }
 

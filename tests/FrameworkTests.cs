@@ -18,6 +18,7 @@ namespace ElvaLor.Enterprise.Tests
             string file = Path.Combine(ConfigurationHelper.AppDataFolder, "Server.xml");
             lock (Configuration.LockObj)
             {
+                var running = Configuration.Current;
                 Directory.CreateDirectory(ConfigurationHelper.AppDataFolder);
                 File.Delete(file);
                 Configuration.Current = null;
@@ -49,7 +50,7 @@ namespace ElvaLor.Enterprise.Tests
                 Assert.Equal("proxy-secret", loaded.UpdatesConfig.Components[0].Proxy.Password);
 
                 File.Delete(file);
-                Configuration.Current = null;
+                Configuration.Current = running;
             }
         }
 

@@ -28,7 +28,7 @@ namespace ElvaLor.Enterprise.Server
                 return;
             }
 
-            if (policy.LastBackupTime - policy.LastBackupTime.TimeOfDay + (policy.BackupTime - default) +
+            if (policy.LastBackupTime - policy.LastBackupTime.TimeOfDay + (policy.BackupTime - default(System.DateTime)) +
                 System.TimeSpan.FromDays(policy.BackupPeriodDays) > now) //not time for next loop yet
             {
                 return;
@@ -86,7 +86,7 @@ namespace ElvaLor.Enterprise.Server
                 return;
             }
 
-            if (policy.LastBackupTime - policy.LastBackupTime.TimeOfDay + (policy.BackupTime - default) +
+            if (policy.LastBackupTime - policy.LastBackupTime.TimeOfDay + (policy.BackupTime - default(System.DateTime)) +
                 System.TimeSpan.FromDays(policy.BackupPeriodDays) > now) //not time for next loop yet
             {
                 return;

@@ -3,7 +3,6 @@ namespace ElvaLor.Enterprise.Server
 	using ElvaLor.Enterprise.Entities;
 	using ElvaLor.Enterprise.Framework;
 	using ElvaLor.Enterprise.Server.Handlers;
-	using ElvaLor.Enterprise.Server.Resources;
 	using ElvaLor.Enterprise.Server.SecurityEventsLog;
 	using ElvaLor.Enterprise.Server.TimedJobs;
 	using ElvaLor.Enterprise.Server.Updates;
@@ -39,7 +38,6 @@ namespace ElvaLor.Enterprise.Server
 	using Microsoft.Win32;
 	using System.Security.Cryptography.X509Certificates;
 	using ElvaLor.Enterprise.Cryptography;
-	using ElvaLor.Enterprise.Server.Datafile;
 
 	/// <summary>
 	/// MS windows service object. Work with database, wcf host,
@@ -112,7 +110,7 @@ namespace ElvaLor.Enterprise.Server
 		[SupportedOSPlatform("Windows")]
 		protected void InitW32TimeServer()
 		{
-			RegistryKey rk;
+			Microsoft.Win32.RegistryKey rk;
 			// Only runs when time sync is turned on in the configuration. Otherwise the registry
 			// and W32Time are left untouched.
 			if (FW.Server.Configuration.Current.TimeSyncServer == false)
@@ -329,7 +327,7 @@ namespace ElvaLor.Enterprise.Server
 
 				this.StopComponents();
 			}
-			catch (AggregateException e) when (e.Handle(
+			catch (AggregateException e) when (e.InnerExceptions.All(
 				ex =>
 				{
 					// Cancellation is the normal result of stopping during startup, so only other
@@ -457,7 +455,7 @@ namespace ElvaLor.Enterprise.Server
 			Logger.Info("Workers started. Number of workers: {0}", timedWorkers.Count);
 		}
 
-		private void RescheduleUpdateWorkers()
+		internal void RescheduleUpdateWorkers()
 		{
 			try
 			{

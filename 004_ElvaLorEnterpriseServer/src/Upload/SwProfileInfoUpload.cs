@@ -13,7 +13,6 @@ using ElvaLor.Enterprise.Entities.Domain;
 using ElvaLor.Enterprise.Entities.Domain.ClientTasks;
 using ElvaLor.Enterprise.Entities.Domain.Tasks;
 using ElvaLor.Enterprise.Framework;
-using ElvaLor.Enterprise.Framework.AvChangelog;
 
 namespace ElvaLor.Enterprise.Server.Upload
 {

@@ -4,12 +4,14 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 	using Enterprise.Entities;
 	using Enterprise.Entities.DTO;
 	using Enterprise.Framework;
-	using Enterprise.Framework.Server.Configuration;
+	using static Enterprise.Framework.Server.Configuration;
+	using Enterprise.Framework.Server;
 	using Enterprise.Server.Properties;
 	using Enterprise.Server.SecurityEventsLog;
 	using ExtensionPoints;
 	using ClassesExtensions;
 	using Microsoft.AspNetCore.Mvc;
+	using Microsoft.AspNetCore.Http;
 	using Microsoft.EntityFrameworkCore;
 	using Newtonsoft.Json;
 	using System;

@@ -9,7 +9,6 @@ using NLog;
 using ElvaLor.ClassesExtensions;
 using ElvaLor.Enterprise.Framework.Server;
 using ElvaLor.Enterprise.Server.SecurityEventsLog;
-using ElvaLor.Enterprise.Server.Utils;
 using System.Linq;
 
 namespace ElvaLor.Enterprise.Server.WebApi.Controllers

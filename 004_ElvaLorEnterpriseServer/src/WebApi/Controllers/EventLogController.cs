@@ -152,7 +152,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 							 : null
 			};
 
-			return GenerateAResponseWithType(200, values: check);
+			return GenerateAResponseWithType(200, null, check);
 		}
 
 		[HttpGet("AbortOp/{id}")]

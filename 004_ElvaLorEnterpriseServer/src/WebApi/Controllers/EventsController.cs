@@ -70,13 +70,13 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                 int i = 0;
                 LogEntities savingContext = null;
 
-                void AddUploadToEvent(Event @event, Upload upload)
+                void AddUploadToEvent(Event @event, Entities.Upload upload)
                 {
                     if (upload != null)
                     {
                         if (@event.Uploads == null)
                         {
-                            @event.Uploads = new Collection<Upload>();
+                            @event.Uploads = new Collection<Entities.Upload>();
                         }
 
                         upload.IsRelated = true;

@@ -239,7 +239,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 			notification.Contacts = GetContactsFromNotification(notification)?.ToList();
 			if (notification.Contacts == null)
 			{
-				return ResponseANotFoundError(notification.ID, "Contacts");
+				return ResponseANotFoundError(new[] { notification.ID }, "Contacts");
 			}
 
 			Context.Notifications.Add(notification);
@@ -315,7 +315,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 			notification.Contacts = GetContactsFromNotification(notification)?.ToList();
 			if (notification.Contacts == null)
 			{
-				return ResponseANotFoundError(notification.ID, "Contacts");
+				return ResponseANotFoundError(new[] { notification.ID }, "Contacts");
 			}
 
 			notification.OrganizationUnit = Context.OrganizationUnits.Include(p => p.NewStorage).SingleOrDefault(p => p.ID == notification.OrganizationUnit.ID);

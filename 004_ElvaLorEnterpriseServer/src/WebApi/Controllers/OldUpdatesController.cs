@@ -82,7 +82,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 
             Logger.Trace("Update found! Streaming file...");
 
-            FileStream stream = File.OpenRead(ConfigurationHelper.GenerateFilePathInAppData(updatePath.DestinationDir + "\\" + firstFileOrDefault.Name));
+            FileStream stream = System.IO.File.OpenRead(ConfigurationHelper.GenerateFilePathInAppData(updatePath.DestinationDir + "\\" + firstFileOrDefault.Name));
             return stream;
         }
 

@@ -12,7 +12,6 @@ using ElvaLor.Enterprise.Entities.Domain;
 using ElvaLor.Enterprise.Framework;
 using ElvaLor.Enterprise.Server.Properties;
 using ElvaLor.Enterprise.Server.SecurityEventsLog;
-using ElvaLor.Enterprise.Server.Services;
 using ElvaLor.Enterprise.Server.WebApi.ExtensionPoints;
 
 namespace ElvaLor.Enterprise.Server.WebApi.Controllers

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Mvc;
 
 using ElvaLor.Enterprise.Entities;
 using ElvaLor.Enterprise.Server.WebApi.ExtensionPoints;
-using ElvaLor.Enterprise.Server.WebApi.Filters;
 using ElvaLor.Enterprise.Framework.Server;
 
 namespace ElvaLor.Enterprise.Server.WebApi.Controllers

@@ -13,7 +13,6 @@ using ElvaLor.Enterprise.Server.SecurityEventsLog;
 using ElvaLor.Enterprise.Entities;
 using ElvaLor.Enterprise.Framework.Server;
 using ElvaLor.Enterprise.Server.WebApi.ExtensionPoints;
-using ElvaLor.Enterprise.Server.WebApi.Filters;
 using SecurityEvent = ElvaLor.Enterprise.Entities.SecurityEvent;
 
 namespace ElvaLor.Enterprise.Server.WebApi.Controllers

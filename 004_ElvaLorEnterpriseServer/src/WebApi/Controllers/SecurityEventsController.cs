@@ -9,11 +9,10 @@ using ElvaLor.Enterprise.Entities;
 using ElvaLor.Enterprise.Entities.DTO;
 using ElvaLor.Enterprise.Framework;
 using ElvaLor.Enterprise.Framework.Server;
-using ElvaLor.Enterprise.Framework.Server.Configuration;
+using static ElvaLor.Enterprise.Framework.Server.Configuration;
 using ElvaLor.Enterprise.Server.Properties;
 using ElvaLor.Enterprise.Server.WebApi.ExtensionPoints;
 using ElvaLor.Enterprise.Server.SecurityEventsLog;
-using ElvaLor.Enterprise.Server.Services;
 
 namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 {

@@ -6,12 +6,12 @@ using Microsoft.EntityFrameworkCore;
 using ElvaLor.Enterprise.Entities;
 using ElvaLor.Enterprise.Entities.Properties;
 using ElvaLor.Enterprise.Framework;
-using ElvaLor.Enterprise.Framework.Server.Configuration;
+using static ElvaLor.Enterprise.Framework.Server.Configuration;
+using ElvaLor.Enterprise.Entities.DTO;
 using ElvaLor.Enterprise.Server.SecurityEventsLog;
 using ElvaLor.Enterprise.Server.WebApi.ExtensionPoints;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using AccountAuthorizationInfo = ElvaLor.Enterprise.Entities.AccountAuthorizationInfo;
 using Resources = ElvaLor.Enterprise.Server.Localization.Resources;
 
 
