@@ -153,10 +153,13 @@ namespace ElvaLor.Enterprise.Framework.Server
 
         public DatabaseConf Database { get; set; } = new DatabaseConf();
 
+        /// <summary>
+        /// Null while no CA (or no new CA) is configured.
+        /// </summary>
         public CertificateConf CaCertificate { get; set; }
         public CertificateConf CaNewCertificate { get; set; }
-        public CertificateConf Certificate { get; set; }
-        public CertificateConf ClientCertificate { get; set; }
+        public CertificateConf Certificate { get; set; } = new CertificateConf();
+        public CertificateConf ClientCertificate { get; set; } = new CertificateConf();
 
         public UpdatesConf UpdatesConfig { get; set; } = new UpdatesConf();
         public RescueConf RescueConfig { get; set; } = new RescueConf();
