@@ -149,6 +149,51 @@ namespace ElvaLor.Enterprise.Tests
             return Console.SendAsync(request);
         }
 
+        /// <summary>
+        /// An agent's rows, as the agent registration (not part of this program) would leave them:
+        /// a used client of the default org unit with its client info.
+        /// </summary>
+        public static Client AddAgent(ClientType type = ClientType.SysWatch, string status = null)
+        {
+            using var db = new LogEntities(false);
+            var client = new Client
+            {
+                GUID = Guid.NewGuid(),
+                Name = "agent-" + Guid.NewGuid().ToString("N").Substring(0, 8),
+                IsUsed = true,
+                OrganizationUnit = db.GetDefaultUnit(),
+                ClientInfo = new ClientInfo
+                {
+                    StatusStringID = status ?? Entities.Properties.Resources.CLIENT_STATUS_ACTVE,
+                    Type = type,
+                    StorageType = StorageType.OrgUnitsStorage,
+                    ProductVersion = "7.0.0.0",
+                    ApplyState = ApplyStates.APPLY_STATE_OK.ToString(),
+                    MachineGuid = Guid.NewGuid(),
+                    OccurrenceTime = DateTime.Now
+                }
+            };
+            db.Clients.Add(client);
+            db.SaveChanges();
+            return client;
+        }
+
+        /// <summary>
+        /// An HTTPS client of the agents' port (Host) that presents a client certificate the
+        /// server's CA issued for the given agent, as the agent does; null sends none.
+        /// </summary>
+        public static HttpClient Agent(Guid? agent)
+        {
+            var handler = new HttpClientHandler { ServerCertificateCustomValidationCallback = (_, _, _, _) => true };
+            if (agent != null)
+            {
+                var info = Server.Certificates.CertificatesManager.GenerateClientCertificate(agent.Value);
+                handler.ClientCertificates.Add(Cryptography.Certificate.CertificateStorage.LoadAsPem(
+                    new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(info.Certificate))), info.Password));
+            }
+            return new HttpClient(handler) { BaseAddress = new Uri($"https://127.0.0.1:{Configuration.Current.Host.Port}/") };
+        }
+
         public void Dispose()
         {
             Console.Dispose();
