@@ -182,13 +182,14 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 			try
 			{
 				// Only for allowed clients
-				var dbEvents = Context.EventLogs.Where(e => allowedClients.Contains(e.ClientID))
+				using var context = new LogEntities(false);
+				var dbEvents = context.EventLogs.Where(e => allowedClients.Contains(e.ClientID))
 									  .Skip(dto.FromId).Take(dto.Count)
 									  .ToList();
 
 				// A missing client gives null from SingleOrDefault. With no clients at all, events
 				// stays null.
-				var сlients = Context.Clients.Include(p => p.OrganizationUnit).ToList();
+				var сlients = context.Clients.Include(p => p.OrganizationUnit).ToList();
 				// Use client information from DB - to build event
 				if (сlients.Any())
 					events = dbEvents.Select(p => FullEventLog.FromEventLogAndClient(p, сlients.SingleOrDefault(c => c.ID == p.ClientID)))
@@ -218,10 +219,11 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 			try
 			{
 				// Only for allowed clients
-				var dbEvents = Context.EventLogs.Where(e => allowedClients.Contains(e.ClientID))
+				using var context = new LogEntities(false);
+				var dbEvents = context.EventLogs.Where(e => allowedClients.Contains(e.ClientID))
 									  .Skip(dto.FromId).Take(dto.Count)
 									  .ToList();
-				var сlients = Context.Clients.Include(p => p.OrganizationUnit).ToList();
+				var сlients = context.Clients.Include(p => p.OrganizationUnit).ToList();
 				// Use client information from DB - to build event
 				if (сlients.Any())
 					events = dbEvents.Select(p => FullEventLog.FromEventLogAndClient(p, сlients.SingleOrDefault(c => c.ID == p.ClientID)))

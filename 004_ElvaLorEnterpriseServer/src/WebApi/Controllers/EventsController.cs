@@ -191,12 +191,13 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             List<FullEvent> result = null;
             try
             {
-                var events = Context.Events
+                using var context = new LogEntities(false);
+                var events = context.Events
                     .Where(e => allowedClients.Contains(e.ClientID))
                     .Skip(dto.FromId)
                     .Take(dto.Count)
                     .ToList();
-                var clients = Context.Clients.Include(p => p.OrganizationUnit).ToList();
+                var clients = context.Clients.Include(p => p.OrganizationUnit).ToList();
                 if (clients.Any())
                 {
                     result = events.Select(p => FullEvent.FromEventAndClient(p, clients.SingleOrDefault(c => c.ID == p.ClientID))).ToList();
@@ -227,12 +228,13 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             List<FullEvent> result = null;
             try
             {
-                var events = Context.Events
+                using var context = new LogEntities(false);
+                var events = context.Events
                     .Where(e => allowedClients.Contains(e.ClientID))
                     .Skip(dto.FromId)
                     .Take(dto.Count)
                     .ToList();
-                var clients = Context.Clients.Include(p => p.OrganizationUnit).ToList();
+                var clients = context.Clients.Include(p => p.OrganizationUnit).ToList();
                 if (clients.Any())
                 {
                     result = events.Select(p => FullEvent.FromEventAndClient(p, clients.SingleOrDefault(c => c.ID == p.ClientID))).ToList();

@@ -68,11 +68,12 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             List<SecurityEvent> res = null;
             try
             {
-                var helper = new CascadeAccessHelper(Context);
+                using var context = new LogEntities(false);
+                var helper = new CascadeAccessHelper(context);
                 // The access check is a C# method, so all events load into memory first, then get
                 // filtered. Skip and Take run after the filter, so FromId counts viewable events
                 // only: FromId 20 with Count 10 returns the 21st to 30th viewable events.
-                res = Context.SecurityEvents
+                res = context.SecurityEvents
                     .Include(se => se.OrganizationUnit)
                     .ToList()
                     .Where( se => helper.CheckSecEventAccess(orgUnitId, se).CanView)
@@ -97,8 +98,9 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             List<SecurityEvent> res = null;
             try
             {
-                var helper = new CascadeAccessHelper(Context);
-                res = Context.SecurityEvents
+                using var context = new LogEntities(false);
+                var helper = new CascadeAccessHelper(context);
+                res = context.SecurityEvents
                     .Include(se => se.OrganizationUnit)
                     .ToList()
                     .Where( se => helper.CheckSecEventAccess(orgUnitId, se).CanView)
