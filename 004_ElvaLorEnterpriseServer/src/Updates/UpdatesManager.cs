@@ -177,9 +177,16 @@ namespace ElvaLor.Enterprise.Server.Updates
 
                 var component = Configuration.Current.UpdatesConfig.Components.SingleOrDefault(p => p.Name == name);
 
-                Logger.Error("Component {0} not found", name);
+                if (component == null)
+                {
+                    Logger.Error("Component {0} not found", name);
+                    utilUseSemaphore.Release();
+                    return false;
+                }
+
+                await SaveUpdateInfo(await RunUpdate(component, action, flags), name);
                 utilUseSemaphore.Release();
-                return false;
+                return true;
             }
             catch
             {
