@@ -50,7 +50,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             {
                 Logger.Error(ex, "Fail getting local users catalog.");
 
-                return GenerateAResponse(500);
+                return GenerateAResponse(500, null);
             }
         }
 
@@ -74,7 +74,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             {
                 Logger.Error(ex, "Fail getting local users for computer.");
 
-                return GenerateAResponse(500);
+                return GenerateAResponse(500, null);
             }
         }
 
@@ -100,7 +100,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             {
                 Logger.Error(ex, "Fail getting local users for client.");
 
-                return GenerateAResponse(500);
+                return GenerateAResponse(500, null);
             }
         }
 
