@@ -277,7 +277,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 
             void AddWebServerSettings()
             {
-                storage.AddSetting("Enterprise.Client.Updates.Port", Framework.Server.Configuration.Current.UpdatesHost.Port, ClientType.All);
+                storage.AddSetting<int?>("Enterprise.Client.Updates.Port", Framework.Server.Configuration.Current.UpdatesHost.Port, ClientType.All);
             }
 
             void UnescapeNetworkPaths()
