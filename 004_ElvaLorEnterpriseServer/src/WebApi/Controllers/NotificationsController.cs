@@ -327,6 +327,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 				((OrgUnitConnectionControlRule)notification.NotificationRule).OrgUnit = Context.OrganizationUnits
 					.Include(p => p.NewStorage).SingleOrDefault(p => p.ID == notificationOrgUnitID);
 			}
+			notification.ID = notification.NotificationRule.ID = 0;
 			Context.Notifications.Add(notification);
 			Context.SaveChanges();
 

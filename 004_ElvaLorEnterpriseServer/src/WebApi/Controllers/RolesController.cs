@@ -44,7 +44,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         [HttpPost(""), CustomAuthorize(RolePermissions.RolesCreate)]
         public async Task<IActionResult> PostRole([FromBody] Role role)
         {
-            Logger.Trace($"Position in body strean is {Request.Body.Position}");
+            Logger.Trace($"Position in body strean is {(Request.Body.CanSeek ? Request.Body.Position : 0)}");
 
             if (role == null)
             {
