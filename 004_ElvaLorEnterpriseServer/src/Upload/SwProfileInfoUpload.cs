@@ -85,7 +85,7 @@ namespace ElvaLor.Enterprise.Server.Upload
                     var tasks = Context.Tasks
                         .Include(t => t.OrganizationUnit)
                         .Include(t => t.ClientTasks)
-                        .Include(t => t.ClientTasks.Select(c => c.ClientInfo).Select(c => c.Client).Select(c => c.OrganizationUnit))
+                        .Include(t => t.ClientTasks).ThenInclude(c => c.ClientInfo).ThenInclude(c => c.Client).ThenInclude(c => c.OrganizationUnit)
                         .Where(t => t is ProfileInfoTask)
                         .ToList();
                     foreach (var task in tasks)
@@ -94,7 +94,7 @@ namespace ElvaLor.Enterprise.Server.Upload
                             if (taskClient.ClientInfo.Client.GUID == UserGuid && 
                                 (taskClient.Status == ClientInfoTaskStatus.Waiting || taskClient.Status == ClientInfoTaskStatus.Initialized || taskClient.Status == ClientInfoTaskStatus.Processing))
                             {
-                                task.Status = ClientInfoTaskStatus.Finished;
+                                taskClient.Status = ClientInfoTaskStatus.Finished;
                             }
                     }
                     await Context.SaveChangesAsync();
