@@ -67,7 +67,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             // At most one module for this product may be newer than the client, or SingleOrDefault
             // throws and the request ends in the general 404 handler. Missing version parts count
             // as lower, so a 2.1.0 module is newer than client 2.1.
-            LastVersion lastVersion = Xml<LastVersion>.Load(ConfigurationHelper.GenerateFilePathInAppData(updatePath.DestinationDir + "\\" + Resources.LastVersionFileName));
+            LastVersion lastVersion = Xml<LastVersion>.Load(ConfigurationHelper.GenerateFilePathInAppData(Path.Combine(updatePath.DestinationDir, Resources.LastVersionFileName)));
             Logger.Trace("lastversion.xml loaded");
             // by version set latest file
             UpdateModule firstFileOrDefault = lastVersion.Modules.SingleOrDefault(p => new Version(p.Version) > version && p.ProductId == productId);
@@ -82,7 +82,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 
             Logger.Trace("Update found! Streaming file...");
 
-            FileStream stream = System.IO.File.OpenRead(ConfigurationHelper.GenerateFilePathInAppData(updatePath.DestinationDir + "\\" + firstFileOrDefault.Name));
+            FileStream stream = System.IO.File.OpenRead(ConfigurationHelper.GenerateFilePathInAppData(Path.Combine(updatePath.DestinationDir, firstFileOrDefault.Name)));
             return stream;
         }
 

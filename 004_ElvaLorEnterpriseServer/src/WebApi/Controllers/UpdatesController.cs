@@ -60,7 +60,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                     return GenerateAResponse(404, errmsg);
                 }
 
-                var path = ConfigurationHelper.GenerateFilePathInAppData(uc.DestinationDir + "\\" + filePath);
+                var path = ConfigurationHelper.GenerateFilePathInAppData(Path.Combine(uc.DestinationDir, filePath));
                 var baseDir = ConfigurationHelper.GenerateFilePathInAppData(uc.DestinationDir);
 
                 if (!IsInsideFolder(baseDir, path) || !System.IO.File.Exists(path))
@@ -200,8 +200,8 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                 return GenerateAResponse(404, errmsg);
             }
 
-            var path = ConfigurationHelper.GenerateFilePathInAppData(uc.DestinationDir + "\\42\\" + filepath);
-            var baseDir = ConfigurationHelper.GenerateFilePathInAppData(uc.DestinationDir + "\\42");
+            var path = ConfigurationHelper.GenerateFilePathInAppData(Path.Combine(uc.DestinationDir, "42", filepath));
+            var baseDir = ConfigurationHelper.GenerateFilePathInAppData(Path.Combine(uc.DestinationDir, "42"));
 
             if (!IsInsideFolder(baseDir, path) || !System.IO.File.Exists(path))
             {
@@ -214,7 +214,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             int i = 0;
             while (flag)
             {
-                var destPath = ConfigurationHelper.GenerateFilePathInAppData($"{uc.DestinationDir}\\file_{i}.part");
+                var destPath = ConfigurationHelper.GenerateFilePathInAppData(Path.Combine(uc.DestinationDir, $"file_{i}.part"));
                 if (System.IO.File.Exists(destPath))
                 {
                     System.IO.File.Delete(destPath);
@@ -236,7 +236,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                 byte[] content;
                 for (int j = 0; j < PROSTO; j++)
                 {
-                    var destPath = ConfigurationHelper.GenerateFilePathInAppData($"{uc.DestinationDir}\\file_{j}.part");
+                    var destPath = ConfigurationHelper.GenerateFilePathInAppData(Path.Combine(uc.DestinationDir, $"file_{j}.part"));
 
                     using (var outStream = new FileStream(destPath, FileMode.Create, FileAccess.Write))
                     {
