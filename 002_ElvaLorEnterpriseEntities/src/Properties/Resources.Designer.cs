@@ -65,7 +65,7 @@ namespace ElvaLor.Enterprise.Entities.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CLIENT_STATUS_ACTIVE.
+        ///   Looks up a localized string similar to ENTERPRISE_STATUS_ACTIVE.
         /// </summary>
         public static string CLIENT_STATUS_ACTVE {
             get {
@@ -74,7 +74,7 @@ namespace ElvaLor.Enterprise.Entities.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CLIENT_STATUS_APPROVED.
+        ///   Looks up a localized string similar to ENTERPRISE_STATUS_APPROVED.
         /// </summary>
         public static string CLIENT_STATUS_APPROVED {
             get {
@@ -83,7 +83,7 @@ namespace ElvaLor.Enterprise.Entities.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CLIENT_STATUS_INACTIVE.
+        ///   Looks up a localized string similar to ENTERPRISE_STATUS_INACTIVE.
         /// </summary>
         public static string CLIENT_STATUS_INACTIVE {
             get {

@@ -687,7 +687,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                 {
                     if (resultAccountList.All(p => p != accountName))
                     {
-                        var account = Context.Accounts.FirstOrDefault(p => p.Name == accountName);
+                        var account = Context.Accounts.Include(p => p.Roles).ThenInclude(r => r.Permissions).FirstOrDefault(p => p.Name == accountName);
                         if (account != null)
                         {
                             if (winSessions.SessionAction == WinSessionAction.LOGON ||
