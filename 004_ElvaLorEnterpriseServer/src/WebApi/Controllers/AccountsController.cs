@@ -191,7 +191,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 		[CustomAuthorize(RolePermissions.CreateAccount)]
 		public IActionResult CreateAccount([FromBody] Account account)
 		{
-			Logger.Trace($"Position in body strean is {Request.Body.Position}");
+			Logger.Trace($"Position in body strean is {(Request.Body.CanSeek ? Request.Body.Position : -1)}");
 			if (account == null)
 			{
 				Logger.Error("account variable is unexpectedly null");
