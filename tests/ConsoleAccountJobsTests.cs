@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -9,6 +10,7 @@ using ElvaLor.Enterprise.Framework;
 using ElvaLor.Enterprise.Framework.Server;
 using ElvaLor.Enterprise.Server;
 using Microsoft.EntityFrameworkCore;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using EntitiesResources = ElvaLor.Enterprise.Entities.Properties.Resources;
@@ -108,6 +110,7 @@ namespace ElvaLor.Enterprise.Tests
             new SessionStatusUpdateJob().Do();
             Assert.Empty(Stored(DatabaseFixture.AdminName).Sessions);
             string sessionHash = new Sha256Hasher().Hash(sessionId);
+            Assert.NotNull(await StoredEvent(e => e.Action == SecurityEventAction.Login && e.SessionIDHash == sessionHash));
             Assert.NotNull(await StoredEvent(e => e.Action == SecurityEventAction.SessionEnd && e.SessionIDHash == sessionHash));
             Assert.Equal(HttpStatusCode.Unauthorized, (await server.Send(second, HttpMethod.Put, "api/console/heartbeat")).StatusCode);
 
@@ -123,6 +126,21 @@ namespace ElvaLor.Enterprise.Tests
                 Refused(await LogIn(name, "wrong"), HttpStatusCode.Unauthorized, "INCORRECT_LOGIN_OR_PASSWORD");
                 Assert.True(Stored(name).IsLocked);
                 Refused(await LogIn(name, hash), HttpStatusCode.Unauthorized, "ACCOUNT_LOCKED");
+
+                // Two-factor: the first token sent is bound to the account and asked for afterwards.
+                string other = NewObserver("j01", out string otherHash);
+                Configuration.Current.AccountPolicy = new Configuration.AccountPolicies { TwoFactorAuth = true };
+                Refused(await LogIn(other, otherHash), HttpStatusCode.Unauthorized, "NO_TOKEN");
+                Assert.Equal(HttpStatusCode.OK, (await LogIn(other, otherHash + ":" + Unique("token"))).StatusCode);
+                Refused(await LogIn(other, otherHash), HttpStatusCode.Unauthorized, "NEED_TOKEN");
+
+                Configuration.Current.AccountPolicy = new Configuration.AccountPolicies { IsPasswordInfinite = false };
+                using (var db = new LogEntities(false))
+                {
+                    db.Accounts.Single(a => a.Name == other).PasswordValidToTime = DateTime.UtcNow.AddDays(-1);
+                    db.SaveChanges();
+                }
+                Refused(await LogIn(other, otherHash), HttpStatusCode.Unauthorized, "PASSWORD_EXPIRED");
             }
             finally
             {
@@ -131,6 +149,12 @@ namespace ElvaLor.Enterprise.Tests
             Assert.NotNull(await StoredEvent(e => e.Action == SecurityEventAction.Unauthorize && e.EventAccountName == name && e.UnauthCause == UnauthorizeCause.WrongPassword));
             Assert.NotNull(await StoredEvent(e => e.Action == SecurityEventAction.Unauthorize && e.EventAccountName == name && e.UnauthCause == UnauthorizeCause.AccountLocked));
         }
+
+        // Accounts met twice (e.g. through their roles) come as $ref; the serializer resolves them.
+        private async Task<List<Account>> Listed(AuthenticationHeaderValue session) =>
+            JsonConvert.DeserializeObject<List<Account>>(await (await server.Send(session, HttpMethod.Get, "api/accounts")).Content.ReadAsStringAsync(),
+                new JsonSerializerSettings { PreserveReferencesHandling = PreserveReferencesHandling.Objects, TypeNameHandling = TypeNameHandling.Objects });
+
         [Fact]
         public async Task J02_AccountsAreListedCreatedUpdatedMovedAndRemovedWithinTheGuards()
         {
@@ -141,10 +165,9 @@ namespace ElvaLor.Enterprise.Tests
             Refused(await server.Send(session, HttpMethod.Post, "api/accounts", body), HttpStatusCode.OK, "ACCOUNT_ALREADY_EXIST");
             Assert.Equal(HttpStatusCode.NotFound, (await server.Send(session, HttpMethod.Post, "api/accounts", body.Replace(name, Unique("j02")).Replace(observer, "nope"))).StatusCode);
 
-            var listed = JToken.Parse(await (await server.Send(session, HttpMethod.Get, "api/accounts")).Content.ReadAsStringAsync());
-            var created = listed.Single(a => (string)a["Name"] == name);
-            Assert.Equal(observer, (string)created["Roles"].Single()["Name"]);
-            int id = (int)created["ID"];
+            var created = (await Listed(session)).Single(a => a.Name == name);
+            Assert.Equal(observer, created.Roles.Single().Name);
+            int id = created.ID;
             var single = await server.Send(session, HttpMethod.Get, $"api/accounts/{id}");
             Assert.Equal(name, (string)JToken.Parse(await single.Content.ReadAsStringAsync())["Name"]);
             Refused(await server.Send(session, HttpMethod.Get, "api/accounts/999999"), HttpStatusCode.NotFound, "ACCOUNT_NOT_FOUND");
@@ -185,23 +208,109 @@ namespace ElvaLor.Enterprise.Tests
             var removed = Stored(name);
             Assert.NotNull(removed.RemovalTime);
             Assert.Empty(removed.Roles);
-            listed = JToken.Parse(await (await server.Send(session, HttpMethod.Get, "api/accounts")).Content.ReadAsStringAsync());
-            Assert.DoesNotContain(listed, a => (string)a["Name"] == name);
+            Assert.DoesNotContain(await Listed(session), a => a.Name == name);
             Refused(await LogIn(name, "h2"), HttpStatusCode.Unauthorized, "INCORRECT_LOGIN_OR_PASSWORD");
 
             var admin = Stored(DatabaseFixture.AdminName);
             Refused(await server.Send(session, HttpMethod.Delete, $"api/accounts/{admin.ID}"), HttpStatusCode.NotModified, "DELETE_SELF_ACCOUNT");
             Refused(await server.Send(session, HttpMethod.Put, $"api/accounts/orgs/{child}", $"[{admin.ID}]"), HttpStatusCode.NotModified, "MOVE_SELF_ACCOUNT");
-            int admins;
+            // The only-admin guard: admin accounts other tests left are taken out of the role meanwhile.
             using (var db = new LogEntities(false))
-                admins = db.Accounts.Include(a => a.Roles).AsEnumerable().Count(a => a.IsAdmin());
-            // Other tests may add admins; with another admin the guard rightly lets the change through.
-            if (admins == 1)
             {
-                string demote = $"{{\"ID\":{admin.ID},\"Name\":\"{admin.Name}\",\"PasswordHash\":\"{admin.PasswordHash}\",\"OrganizationUnit\":{{\"ID\":{admin.OrganizationUnit.ID}}},\"Roles\":[{{\"Name\":\"{observer}\"}}]}}";
-                Refused(await server.Send(session, HttpMethod.Put, "api/accounts", demote), HttpStatusCode.NotModified, "ONLY_ONE_ADMIN");
+                var adminRole = db.Roles.Include(r => r.Accounts).Single(r => r.Name == EntitiesResources.NewAdminRoleName);
+                var others = adminRole.Accounts.Where(a => a.ID != admin.ID).ToList();
+                others.ForEach(a => adminRole.Accounts.Remove(a));
+                db.SaveChanges();
+                try
+                {
+                    string demote = $"{{\"ID\":{admin.ID},\"Name\":\"{admin.Name}\",\"PasswordHash\":\"{admin.PasswordHash}\",\"OrganizationUnit\":{{\"ID\":{admin.OrganizationUnit.ID}}},\"Roles\":[{{\"Name\":\"{observer}\"}}]}}";
+                    Refused(await server.Send(session, HttpMethod.Put, "api/accounts", demote), HttpStatusCode.NotModified, "ONLY_ONE_ADMIN");
+                }
+                finally
+                {
+                    others.ForEach(a => adminRole.Accounts.Add(a));
+                    db.SaveChanges();
+                }
             }
             Assert.Equal(EntitiesResources.NewAdminRoleName, Stored(DatabaseFixture.AdminName).Roles.Single().Name);
+        }
+
+        private static string PasswordChange(string name, string oldHash, string newHash, string winPassword = null) =>
+            new JObject { ["AccountName"] = name, ["OldPasswordHash"] = oldHash, ["NewPasswordHash"] = newHash, ["NewEncWinPassword"] = winPassword }.ToString();
+
+        [Fact]
+        public async Task J03_OwnPasswordWindowsPasswordAndTokenChangeByThePolicy()
+        {
+            string name = NewObserver("j03", out string p1);
+            string p2 = Hash("2" + name), p3 = Hash("3" + name), p4 = Hash("4" + name);
+            Refused(await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, "wrong", p2)), HttpStatusCode.Unauthorized, "AuthorizationFailed");
+            Refused(await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(Unique("nobody"), p1, p2)), HttpStatusCode.NotFound, "ACCOUNT_NOT_FOUND");
+            using (var db = new LogEntities(false))
+            {
+                db.WindowsAccounts.Add(new WindowsAccount { WindowsUserSID = "S-1-5-21-" + Guid.NewGuid().ToString("N"), AccountId = Stored(name).ID });
+                db.SaveChanges();
+            }
+
+            var saved = Configuration.Current.AccountPolicy;
+            try
+            {
+                var policy = Configuration.Current.AccountPolicy = new Configuration.AccountPolicies { ForbidOldPasswordCount = 3 };
+                Assert.Equal(HttpStatusCode.OK, (await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, p1, p2))).StatusCode);
+                Refused(await LogIn(name, p1), HttpStatusCode.Unauthorized, "INCORRECT_LOGIN_OR_PASSWORD");
+                await server.Login(name, p2);
+                Refused(await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, p2, p2)), (HttpStatusCode)409, "3");
+
+                Assert.Equal(HttpStatusCode.OK, (await server.Send(null, HttpMethod.Put, "api/accounts/passwordwin", PasswordChange(name, p2, p3, "encrypted"))).StatusCode);
+                var changed = Stored(name);
+                Assert.Equal((p3, "encrypted"), (changed.PasswordHash, changed.WindowsAccounts.Single().WindowsUserPassword));
+
+                policy.MinPasswordPeriodDays = 1;
+                Assert.Equal(HttpStatusCode.OK, (await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, p3, p4))).StatusCode);
+                Assert.Equal((HttpStatusCode)412, (await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, p4, p1))).StatusCode);
+
+                // The token is changed only by the account's own session, and only if the policy lets users do it.
+                string token = new JObject { ["AccountName"] = name, ["OldPasswordHash"] = p4, ["TokenHash"] = Unique("token"), ["TokenName"] = "key" }.ToString();
+                var own = await server.Login(name, p4);
+                Refused(await server.Send(own, HttpMethod.Put, "api/accounts/token", token), HttpStatusCode.Forbidden, "ACCESS_DENIED");
+                policy.TokenPolicy.AllowUserToChangeToken = true;
+                Refused(await server.Send(null, HttpMethod.Put, "api/accounts/token", token), HttpStatusCode.Forbidden, "ACCESS_DENIED");
+                Refused(await server.Send(await server.Login(), HttpMethod.Put, "api/accounts/token", token), HttpStatusCode.Forbidden, "ACCESS_DENIED");
+                Assert.Equal(HttpStatusCode.OK, (await server.Send(own, HttpMethod.Put, "api/accounts/token", token)).StatusCode);
+                Assert.Equal(("key", (string)JObject.Parse(token)["TokenHash"]), (Stored(name).TokenName, Stored(name).TokenHash));
+            }
+            finally
+            {
+                Configuration.Current.AccountPolicy = saved;
+            }
+        }
+
+        [Fact]
+        public async Task J04_UserInfoChecksCredentialsWithoutASession()
+        {
+            string name = NewObserver("j04", out string hash);
+            var answer = await server.Console.GetAsync($"api/accounts/userinfo/{name}/{hash}/none");
+            Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
+            var account = JToken.Parse(await answer.Content.ReadAsStringAsync());
+            Assert.Equal((name, EntitiesResources.ObserverRoleName), ((string)account["Name"], (string)account["Roles"].Single()["Name"]));
+            Refused(await server.Console.GetAsync($"api/accounts/userinfo/{name}/wrong/none"), HttpStatusCode.OK, "ACCESS_DENIED");
+            Refused(await server.Console.GetAsync($"api/accounts/userinfo/{Unique("nobody")}/{hash}/none"), HttpStatusCode.NotFound, "ACCOUNT_NOT_FOUND");
+
+            using (var db = new LogEntities(false))
+            {
+                db.Accounts.Single(a => a.Name == name).TokenHash = "token";
+                db.SaveChanges();
+            }
+            var saved = Configuration.Current.AccountPolicy;
+            try
+            {
+                Configuration.Current.AccountPolicy = new Configuration.AccountPolicies { TwoFactorAuth = true };
+                Refused(await server.Console.GetAsync($"api/accounts/userinfo/{name}/{hash}/none"), HttpStatusCode.OK, "ACCESS_DENIED");
+                Refused(await server.Console.GetAsync($"api/accounts/userinfo/{name}/{hash}/token"), HttpStatusCode.OK, "OK");
+            }
+            finally
+            {
+                Configuration.Current.AccountPolicy = saved;
+            }
         }
     }
 }
