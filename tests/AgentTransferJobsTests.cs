@@ -106,7 +106,7 @@ namespace ElvaLor.Enterprise.Tests
             // Harmless mistake: no meta part. GenerateAResponse(500) binds to the generic overload,
             // so the failure comes as 200 with the body 500.
             var noMeta = await http.PostAsync(uri, new MultipartFormDataContent { { new ByteArrayContent(screens), "data", "screens.bin" } });
-            Assert.Equal((HttpStatusCode.OK, "500"), (noMeta.StatusCode, await noMeta.Content.ReadAsStringAsync()));
+            Assert.Equal(HttpStatusCode.InternalServerError, noMeta.StatusCode);
 
             // The name is joined with a backslash: on Linux one file named "ProfileInfo\<guid>" in the data folder.
             Assert.Equal("profile-data", File.ReadAllText(Path.Combine(server.DataFolder, $"ProfileInfo\\{agent.GUID}")));

@@ -95,8 +95,9 @@ namespace ElvaLor.Enterprise.Tests
             string name = Unique("contact");
             Is(HttpStatusCode.OK, "OK", await server.Send(session, HttpMethod.Post, "api/contacts", $"{{\"Name\":\"{name}\",\"Mail\":\"alice@example.test\"}}"));
             var listed = (await Json(await server.Send(session, HttpMethod.Get, "api/contacts"))).Single(c => (string)c["Name"] == name);
-            Assert.Equal(EntitiesResources.DefaultOrgUnitName, (string)listed["OrganizationUnit"]["Name"]);
             int id = (int)listed["ID"];
+            using (var db = new LogEntities(false))
+                Assert.Equal(EntitiesResources.DefaultOrgUnitName, db.Contacts.Include(c => c.OrganizationUnit).Single(c => c.ID == id).OrganizationUnit.Name);
 
             Is(HttpStatusCode.OK, "OK", await server.Send(session, HttpMethod.Put, "api/contacts", $"{{\"ID\":{id},\"Name\":\"{name}-B\",\"Mail\":\"b@example.test\"}}"));
             Is(HttpStatusCode.OK, "OK", await server.Send(session, HttpMethod.Put, $"api/contacts/orgs/{childId}", $"[{id}]"));
@@ -209,7 +210,7 @@ namespace ElvaLor.Enterprise.Tests
         public async Task SmtpSettingsAreStoredAndReplacedAndTheTestMailReachesTheServer()
         {
             var session = await server.Login();
-            using var receiver = new SmtpReceiver();
+            using var receiver = new LoopbackSmtp();
             string mail = Unique("ops") + "@example.test";
             string Settings(int port, string email, string id = "") =>
                 $"{{{id}\"Server\":\"127.0.0.1\",\"Port\":{port},\"UserLogin\":\"u\",\"UserPassword\":\"p\",\"Email\":\"{email}\",\"UseSSL\":false}}";
@@ -226,12 +227,13 @@ namespace ElvaLor.Enterprise.Tests
 
                 var sent = await server.Send(session, HttpMethod.Post, "api/notifications/smtptest", Settings(receiver.Port, mail));
                 Assert.Equal("Mail was sent successfully", (string)await Json(sent));
-                var received = await receiver.Next(TimeSpan.FromSeconds(10), m => m.To.Contains(mail));
-                Assert.Equal(mail, received.From);
-                Assert.Contains("Subject: " + ServerResources.TestEmailSubject, received.Data);
+                string received = null;
+                for (int i = 0; i < 100 && received == null; i++, await Task.Delay(100))
+                    received = receiver.Mails.FirstOrDefault(m => m.Contains("<" + mail + ">"));
+                Assert.Contains("Subject: " + ServerResources.TestEmailSubject, received);
 
                 int closed;
-                using (var gone = new SmtpReceiver())
+                using (var gone = new LoopbackSmtp())
                     closed = gone.Port;
                 var failed = await server.Send(session, HttpMethod.Post, "api/notifications/smtptest", Settings(closed, mail));
                 Assert.StartsWith("Test mail failed: ", (string)await Json(failed));

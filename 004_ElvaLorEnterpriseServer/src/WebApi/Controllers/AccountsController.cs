@@ -215,7 +215,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 					Logger.Error(e, "Unable read/deserialize account from Request's body");
 				}
 				if (account == null)
-					return GenerateAResponse(406);
+					return GenerateAResponse(406, null);
 			}
 			Logger.Trace("Create new account: name = {0}", account.Name);
 			if (AccountWithNameExists(account.Name))

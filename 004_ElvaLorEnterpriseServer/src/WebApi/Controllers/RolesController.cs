@@ -76,7 +76,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 
                 if (role == null)
                 {
-                    return GenerateAResponse(StatusCodes.Status406NotAcceptable);
+                    return GenerateAResponse(StatusCodes.Status406NotAcceptable, null);
                 }
             }
 

@@ -233,7 +233,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             {
                 Logger.Error(ex, "Fail updating local users.");
 
-                return GenerateAResponse(500);
+                return GenerateAResponse(500, null);
             }
         }
 
@@ -432,14 +432,14 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                 if (userInfo == null)
                 {
                     Logger.Warn("User Info is empty. Set User Info is not allowed.");
-                    return GenerateAResponse(204);
+                    return GenerateAResponse(204, null);
                 }
 
                 var client = Context.Clients.Include(p => p.ClientInfo).FirstOrDefault(p => p.GUID == guid && p.IsUsed && p.ClientInfo.Type == ClientType.WINDOWS);
                 if (client == null)
                 {
                     Logger.Warn("Client with GUID '" + guid + "' not found. Set User Info is not allowed.");
-                    return GenerateAResponse(404);
+                    return GenerateAResponse(404, null);
                 }
 
                 var allowedStatuses = new[] { "ENTERPRISE_STATUS_ACTIVE", "ENTERPRISE_STATUS_APPROVED", 
@@ -447,7 +447,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                 if (!allowedStatuses.Contains(client.ClientInfo.StatusStringID))
                 {
                     Logger.Warn("Client with GUID " + guid + " has " + client.ClientInfo.StatusStringID + " status. Set User Info is not allowed.");
-                    return GenerateAResponse(401);
+                    return GenerateAResponse(401, null);
                 }
 
                 Account account;
@@ -462,7 +462,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                     if(account == null)
                     {
                         Logger.Warn("Account " + userInfo.SoftControlLogin + " not found. Set User Info is not allowed.");
-                        return GenerateAResponse(400);
+                        return GenerateAResponse(400, null);
                     }
                 }
                 catch (Exception ex)
@@ -570,7 +570,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             {
                 Logger.Error(ex, "Fail putting user info.");
 
-                return GenerateAResponse(500);
+                return GenerateAResponse(500, null);
             }
         }
 
@@ -632,7 +632,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             {
                 Logger.Error(ex, "Fail PutWindowsPasswordState.");
 
-                return GenerateAResponse(500);
+                return GenerateAResponse(500, null);
             }
         }
 
@@ -755,7 +755,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             {
                 Logger.Error(ex, "Fail updating windows sessions.");
 
-                return GenerateAResponse(500);
+                return GenerateAResponse(500, null);
             }
         }
         #endregion
