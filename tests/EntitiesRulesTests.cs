@@ -19,7 +19,7 @@ namespace ElvaLor.Enterprise.Tests
         internal static string Unique(string prefix) => prefix + "-" + Guid.NewGuid().ToString("N");
 
         internal static OrganizationUnit AddUnit(LogEntities db, OrganizationUnit parent = null) =>
-            db.OrganizationUnits.Add(new OrganizationUnit { Name = Unique("unit"), ParentOrganizationUnit = parent }).Entity;
+            db.OrganizationUnits.Add(new OrganizationUnit { Name = Unique("unit"), ParentOrganizationUnit = parent, NewStorage = db.GetDefaultStorage() }).Entity;
 
         private static void Is(string rights, Rights r) =>
             Assert.Equal(rights, (r.CanView ? "V" : "-") + (r.CanModify ? "M" : "-") + (r.CanRemove ? "R" : "-") + (r.CanAdd ? "A" : "-"));

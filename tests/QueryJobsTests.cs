@@ -49,7 +49,7 @@ namespace ElvaLor.Enterprise.Tests
                 {
                     Name = name,
                     PasswordHash = DatabaseFixture.AdminHash,
-                    OrganizationUnit = new OrganizationUnit { Name = Unique("unit"), ParentOrganizationUnit = db.GetDefaultUnit() },
+                    OrganizationUnit = new OrganizationUnit { Name = Unique("unit"), ParentOrganizationUnit = db.GetDefaultUnit(), NewStorage = db.GetDefaultStorage() },
                     Roles = new List<Role> { db.Roles.Single(r => r.Name == EntitiesResources.NewAdminRoleName) }
                 });
                 db.SaveChanges();
