@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
-using Newtonsoft.Json.Linq;
 using ElvaLor.Enterprise.Entities;
 using UploadEntity = ElvaLor.Enterprise.Entities.Upload;
 
@@ -135,29 +134,12 @@ namespace ElvaLor.Enterprise.Server.Upload
         #region Private methods
 
         /// <summary>
-        /// Reads a string value of the meta JSON by its key, ignoring the key's case.
-        /// </summary>
-        /// <returns>The value, or null when the key is absent or null.</returns>
-        private static string ReadMetaValue(string strMeta, string key)
-        {
-            var token = JObject.Parse(strMeta).GetValue(key, StringComparison.OrdinalIgnoreCase);
-            return token == null || token.Type == JTokenType.Null ? null : token.ToString();
-        }
-
-        /// <summary>
         /// Parses a GUID in any of its usual forms; an empty GUID counts as none, as in
         /// <see cref="Event.IsVideo"/>.
         /// </summary>
         private static Guid? ParseGuid(string value)
         {
             return Guid.TryParse(value, out var guid) && guid != Guid.Empty ? guid : (Guid?)null;
-        }
-
-        private static async Task<byte[]> ReadData(IFormFile file)
-        {
-            await using var data = new MemoryStream();
-            await file.CopyToAsync(data);
-            return data.ToArray();
         }
 
         #endregion

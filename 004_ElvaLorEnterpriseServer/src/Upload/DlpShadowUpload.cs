@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
-using Newtonsoft.Json.Linq;
 using ElvaLor.Enterprise.Entities;
 using UploadEntity = ElvaLor.Enterprise.Entities.Upload;
 
@@ -128,27 +127,6 @@ namespace ElvaLor.Enterprise.Server.Upload
                 return false;
             }
             return true;
-        }
-
-        #endregion
-
-        #region Private methods
-
-        /// <summary>
-        /// Reads a string value of the meta JSON by its key, ignoring the key's case.
-        /// </summary>
-        /// <returns>The value, or null when the key is absent or null.</returns>
-        private static string ReadMetaValue(string strMeta, string key)
-        {
-            var token = JObject.Parse(strMeta).GetValue(key, StringComparison.OrdinalIgnoreCase);
-            return token == null || token.Type == JTokenType.Null ? null : token.ToString();
-        }
-
-        private static async Task<byte[]> ReadData(IFormFile file)
-        {
-            await using var data = new MemoryStream();
-            await file.CopyToAsync(data);
-            return data.ToArray();
         }
 
         #endregion

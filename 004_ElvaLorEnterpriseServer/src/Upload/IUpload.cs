@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
+using Newtonsoft.Json.Linq;
 using NLog;
 
 namespace ElvaLor.Enterprise.Server.Upload
@@ -62,6 +64,27 @@ namespace ElvaLor.Enterprise.Server.Upload
         /// <param name="fileCollection">All file parts of the request, the meta part included.</param>
         /// <returns>True when the upload was processed; false makes the controller answer 500.</returns>
         public abstract Task<bool> Process(string strMeta, IFormFileCollection fileCollection);
+
+        #endregion
+
+        #region Protected methods
+
+        /// <summary>
+        /// Reads a string value of the meta JSON by its key, ignoring the key's case.
+        /// </summary>
+        /// <returns>The value, or null when the key is absent or null.</returns>
+        protected static string ReadMetaValue(string strMeta, string key)
+        {
+            var token = JObject.Parse(strMeta).GetValue(key, StringComparison.OrdinalIgnoreCase);
+            return token == null || token.Type == JTokenType.Null ? null : token.ToString();
+        }
+
+        protected static async Task<byte[]> ReadData(IFormFile file)
+        {
+            await using var data = new MemoryStream();
+            await file.CopyToAsync(data);
+            return data.ToArray();
+        }
 
         #endregion
     }
