@@ -59,77 +59,46 @@ namespace ElvaLor.Enterprise.Server
 
 			if (eventsEnabled)
 			{
-				try
-				{
-					long lastId = settings.EventLastID;
-					List<Event> items = context.Events.AsNoTracking()
-						.Where(e => e.ID > lastId)
-						.OrderBy(e => e.ID)
-						.Take(BatchSize)
-						.ToList();
-
-					if (items.Count > 0)
-					{
-						items.ForEach(syslog.SendEvent);
-						long sentId = items[items.Count - 1].ID;
-						settings.EventLastID = sentId;
-						Logger.Debug("Sent {0} events to syslog, last ID {1}", items.Count, sentId);
-					}
-				}
-				catch (Exception e)
-				{
-					Logger.Error(e, "Exception forwarding events to syslog");
-				}
+				Forward("events", settings.EventLastID,
+					last => context.Events.AsNoTracking().Where(e => e.ID > last).OrderBy(e => e.ID).Take(BatchSize).ToList(),
+					syslog.SendEvent, e => e.ID, id => settings.EventLastID = id);
 			}
 
 			if (secEventsEnabled)
 			{
-				try
-				{
-					long lastId = settings.SecEventLastID;
-					List<SecurityEvent> items = context.SecurityEvents.AsNoTracking()
-						.Where(e => e.ID > lastId)
-						.OrderBy(e => e.ID)
-						.Take(BatchSize)
-						.ToList();
-
-					if (items.Count > 0)
-					{
-						items.ForEach(syslog.SendEvent);
-						long sentId = items[items.Count - 1].ID;
-						settings.SecEventLastID = sentId;
-						Logger.Debug("Sent {0} security events to syslog, last ID {1}", items.Count, sentId);
-					}
-				}
-				catch (Exception e)
-				{
-					Logger.Error(e, "Exception forwarding security events to syslog");
-				}
+				Forward("security events", settings.SecEventLastID,
+					last => context.SecurityEvents.AsNoTracking().Where(e => e.ID > last).OrderBy(e => e.ID).Take(BatchSize).ToList(),
+					syslog.SendEvent, e => e.ID, id => settings.SecEventLastID = id);
 			}
 
 			if (winEventsEnabled)
 			{
-				try
-				{
-					long lastId = settings.WinEventLastID;
-					List<EventLog> items = context.EventLogs.AsNoTracking()
-						.Where(e => e.ID > lastId)
-						.OrderBy(e => e.ID)
-						.Take(BatchSize)
-						.ToList();
+				Forward("Windows events", settings.WinEventLastID,
+					last => context.EventLogs.AsNoTracking().Where(e => e.ID > last).OrderBy(e => e.ID).Take(BatchSize).ToList(),
+					syslog.SendEvent, e => e.ID.Value, id => settings.WinEventLastID = id);
+			}
+		}
 
-					if (items.Count > 0)
-					{
-						items.ForEach(syslog.SendEvent);
-						long sentId = items[items.Count - 1].ID.Value;
-						settings.WinEventLastID = sentId;
-						Logger.Debug("Sent {0} Windows events to syslog, last ID {1}", items.Count, sentId);
-					}
-				}
-				catch (Exception e)
+		/// <summary>
+		/// Sends the records after <paramref name="lastId"/> and stores the last ID sent; a failure
+		/// is logged and the stored ID stays.
+		/// </summary>
+		private static void Forward<T>(string kind, long lastId, Func<long, List<T>> read, Action<T> send, Func<T, long> id, Action<long> store)
+		{
+			try
+			{
+				List<T> items = read(lastId);
+				if (items.Count > 0)
 				{
-					Logger.Error(e, "Exception forwarding Windows events to syslog");
+					items.ForEach(send);
+					long sentId = id(items[items.Count - 1]);
+					store(sentId);
+					Logger.Debug("Sent {0} {1} to syslog, last ID {2}", items.Count, kind, sentId);
 				}
+			}
+			catch (Exception e)
+			{
+				Logger.Error(e, "Exception forwarding {0} to syslog", kind);
 			}
 		}
 	}
