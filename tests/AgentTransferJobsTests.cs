@@ -103,13 +103,11 @@ namespace ElvaLor.Enterprise.Tests
             await Succeeds(http.PostAsync(uri, Upload(new { UploadType = UploadType.SwProfileInfoUpload }, "profileinfo", "profileinfo.zip", zip.ToArray())));
             await Succeeds(http.PostAsync(uri, Upload(new { UploadType = UploadType.DlpScreensUpload, ScreenGuid = screenGuid }, "data", "screens.bin", screens)));
             await Succeeds(http.PostAsync(uri, Upload(new { UploadType = UploadType.DlpShadowUpload, BackupFileName = backupName }, "data", "shadow.bin", shadow)));
-            // Harmless mistake: no meta part. GenerateAResponse(500) binds to the generic overload,
-            // so the failure comes as 200 with the body 500.
+            // Harmless mistake: no meta part.
             var noMeta = await http.PostAsync(uri, new MultipartFormDataContent { { new ByteArrayContent(screens), "data", "screens.bin" } });
             Assert.Equal(HttpStatusCode.InternalServerError, noMeta.StatusCode);
 
-            // The name is joined with a backslash: on Linux one file named "ProfileInfo\<guid>" in the data folder.
-            Assert.Equal("profile-data", File.ReadAllText(Path.Combine(server.DataFolder, $"ProfileInfo\\{agent.GUID}")));
+            Assert.Equal("profile-data", File.ReadAllText(Path.Combine(server.DataFolder, "ProfileInfo", agent.GUID.ToString())));
             using (var db = new LogEntities(false))
             {
                 var states = db.ClientInfoClientTasks.Where(t => t.TaskID == taskId).ToDictionary(t => t.ClientInfoID, t => t.Status);

@@ -162,7 +162,7 @@ namespace ElvaLor.Enterprise.Tests
             string name = Unique("j02"), observer = EntitiesResources.ObserverRoleName;
             string body = $"{{\"Name\":\"{name}\",\"PasswordHash\":\"h2\",\"Roles\":[{{\"Name\":\"{observer}\"}}]}}";
             Assert.Equal(HttpStatusCode.OK, (await server.Send(session, HttpMethod.Post, "api/accounts", body)).StatusCode);
-            Refused(await server.Send(session, HttpMethod.Post, "api/accounts", body), HttpStatusCode.OK, "ACCOUNT_ALREADY_EXIST");
+            Refused(await server.Send(session, HttpMethod.Post, "api/accounts", body), HttpStatusCode.Found, "ACCOUNT_ALREADY_EXIST");
             Assert.Equal(HttpStatusCode.NotFound, (await server.Send(session, HttpMethod.Post, "api/accounts", body.Replace(name, Unique("j02")).Replace(observer, "nope"))).StatusCode);
 
             var created = (await Listed(session)).Single(a => a.Name == name);
@@ -292,7 +292,7 @@ namespace ElvaLor.Enterprise.Tests
             Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
             var account = JToken.Parse(await answer.Content.ReadAsStringAsync());
             Assert.Equal((name, EntitiesResources.ObserverRoleName), ((string)account["Name"], (string)account["Roles"].Single()["Name"]));
-            Refused(await server.Console.GetAsync($"api/accounts/userinfo/{name}/wrong/none"), HttpStatusCode.OK, "ACCESS_DENIED");
+            Refused(await server.Console.GetAsync($"api/accounts/userinfo/{name}/wrong/none"), HttpStatusCode.Forbidden, "ACCESS_DENIED");
             Refused(await server.Console.GetAsync($"api/accounts/userinfo/{Unique("nobody")}/{hash}/none"), HttpStatusCode.NotFound, "ACCOUNT_NOT_FOUND");
 
             using (var db = new LogEntities(false))
@@ -304,7 +304,7 @@ namespace ElvaLor.Enterprise.Tests
             try
             {
                 Configuration.Current.AccountPolicy = new Configuration.AccountPolicies { TwoFactorAuth = true };
-                Refused(await server.Console.GetAsync($"api/accounts/userinfo/{name}/{hash}/none"), HttpStatusCode.OK, "ACCESS_DENIED");
+                Refused(await server.Console.GetAsync($"api/accounts/userinfo/{name}/{hash}/none"), HttpStatusCode.Forbidden, "ACCESS_DENIED");
                 Refused(await server.Console.GetAsync($"api/accounts/userinfo/{name}/{hash}/token"), HttpStatusCode.OK, "OK");
             }
             finally

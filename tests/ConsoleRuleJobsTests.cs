@@ -51,7 +51,7 @@ namespace ElvaLor.Enterprise.Tests
             string name = Unique("role");
             string body = $"{{\"Name\":\"{name}\",\"InternalRole\":false,\"Permissions\":[{{\"Value\":{(int)RolePermissions.RolesView}}}]}}";
             Is(HttpStatusCode.OK, "OK", await server.Send(session, HttpMethod.Post, "api/roles", body));
-            Is(HttpStatusCode.OK, "ROLE_ALREADY_EXIST", await server.Send(session, HttpMethod.Post, "api/roles", body));
+            Is(HttpStatusCode.Found, "ROLE_ALREADY_EXIST", await server.Send(session, HttpMethod.Post, "api/roles", body));
 
             var listed = (await Json(await server.Send(session, HttpMethod.Get, "api/roles"))).Single(r => (string)r["Name"] == name);
             Assert.Equal((int)RolePermissions.RolesView, (int)listed["Permissions"].Single()["Value"]);

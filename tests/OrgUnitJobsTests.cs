@@ -144,7 +144,7 @@ namespace ElvaLor.Enterprise.Tests
             // B under A (B's account loses its session); then neither A under B, A under itself nor the default unit under B
             Assert.Equal(HttpStatusCode.OK, (await server.Send(session, HttpMethod.Put, $"api/orgunit/orgs/{aId}", $"[{bId}]")).StatusCode);
             Assert.Equal(HttpStatusCode.Unauthorized, (await server.Send(sessionB, HttpMethod.Get, "api/orgunit/default")).StatusCode);
-            Assert.Equal(HttpStatusCode.OK, (await server.Send(sessionA, HttpMethod.Get, "api/orgunit/default")).StatusCode);
+            Assert.Equal(HttpStatusCode.Forbidden, (await server.Send(sessionA, HttpMethod.Get, "api/orgunit/default")).StatusCode);
             foreach (var (target, moved) in new[] { (bId, aId), (aId, aId), (bId, defaultId) })
             {
                 var cyclic = await server.Send(session, HttpMethod.Put, $"api/orgunit/orgs/{target}", $"[{moved}]");

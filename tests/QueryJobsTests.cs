@@ -135,13 +135,13 @@ namespace ElvaLor.Enterprise.Tests
             string message = Unique("logon");
             using (var db = new LogEntities(false))
             {
-                db.EventLogs.Add(new EventLog { ClientID = agent.ID, Channel = "Security", EventID = 4624, Level = "Information", OccurrenceTime = DateTime.UtcNow, Message = message });
+                db.EventLogs.Add(new EventLog { ClientID = agent.ID, Channel = "Security", EventID = 4624, Level = "Information", OccurrenceTime = DateTime.UtcNow, TimeZoneBias = 180, Message = message });
                 db.SaveChanges();
             }
             var session = await server.Login();
 
             var record = (await LongOp(session, "api/eventlog/filter", "api/eventlog/TrackedOp")).Single(e => (string)e["Message"] == message);
-            Assert.Equal((agent.GUID.ToString(), agent.Name, 4624), ((string)record["ClientGUID"], (string)record["ClientName"], (int)record["EventID"]));
+            Assert.Equal((agent.GUID.ToString(), agent.Name, 4624, 180), ((string)record["ClientGUID"], (string)record["ClientName"], (int)record["EventID"], (int)record["TimeZoneBias"]));
             Assert.DoesNotContain(await LongOp(await ChildUnitOperator(), "api/eventlog/filter", "api/eventlog/TrackedOp"), e => (string)e["Message"] == message);
 
             // an aborted query is gone, whether or not it had finished
@@ -201,8 +201,9 @@ namespace ElvaLor.Enterprise.Tests
             Assert.Equal(HttpStatusCode.OK, (await server.Send(session, HttpMethod.Put, "api/savedImages/tasks/unpin", createId.ToString())).StatusCode);
             Assert.False((bool)(await TaskOf(SavedImagesTask.SavedImagesTaskType.Create))["Pinned"]);
 
+            // only the known clients the caller may modify get a compare task
             Assert.Equal(HttpStatusCode.OK, (await server.Send(session, HttpMethod.Post, "api/savedImages/compare",
-                $"{{\"Task\":{{\"ImageID\":{imageId}}},\"ClientIds\":[{agent.ID}]}}")).StatusCode);
+                $"{{\"Task\":{{\"ImageID\":{imageId}}},\"ClientIds\":[{agent.ID},999999]}}")).StatusCode);
             var compare = await TaskOf(SavedImagesTask.SavedImagesTaskType.Compare);
             Assert.Equal(agent.ID, (int)compare["TargetClientID"]);
 

@@ -175,7 +175,9 @@ namespace ElvaLor.Enterprise.Tests
             var agent = DatabaseFixture.AddAgent();
             try
             {
-                string thumbprint = (string)await Json(await server.Send(session, HttpMethod.Post, "api/certificates/gennewca"));
+                var generated = await server.Send(session, HttpMethod.Post, "api/certificates/gennewca");
+                Assert.Equal(HttpStatusCode.Accepted, generated.StatusCode);
+                string thumbprint = (string)JToken.Parse(await generated.Content.ReadAsStringAsync());
                 Assert.Equal(thumbprint, CertificatesManager.GetCaCertificate(false).Thumbprint);
                 string newPem = (string)(await Json(await server.Send(session, HttpMethod.Get, "api/certificates/canew")))["Certificate"];
                 Assert.NotEqual(caPem, newPem);
@@ -218,7 +220,7 @@ namespace ElvaLor.Enterprise.Tests
             Assert.Equal(new[] { second.GUID }, linked.Select(c => (Guid)c["GUID"]));
 
             var unknown = await server.Send(session, HttpMethod.Put, "api/clientaccounts/updateforaccount", "{\"Id\":999999,\"toAddId\":[],\"toRemoveId\":[]}");
-            AssertStatus(unknown, HttpStatusCode.OK, "ACCOUNT_NOT_EXIST");
+            AssertStatus(unknown, HttpStatusCode.NotFound, "ACCOUNT_NOT_EXIST");
             Assert.Equal(999999, (int)JToken.Parse(await unknown.Content.ReadAsStringAsync()));
         }
 

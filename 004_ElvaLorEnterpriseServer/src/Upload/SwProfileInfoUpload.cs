@@ -51,8 +51,8 @@ namespace ElvaLor.Enterprise.Server.Upload
                     if (entry.FullName.EndsWith("/")) //is folder
                         continue;
 
-                    Directory.CreateDirectory(ConfigurationHelper.GenerateFilePathInAppData(@"ProfileInfo\"));
-                    var outFileName = ConfigurationHelper.GenerateFilePathInAppData($@"ProfileInfo\{UserGuid}");
+                    Directory.CreateDirectory(ConfigurationHelper.GenerateFilePathInAppData("ProfileInfo"));
+                    var outFileName = ConfigurationHelper.GenerateFilePathInAppData(Path.Combine("ProfileInfo", UserGuid.ToString()));
                     var uploadData = new MemoryStream();
                     await entry.Open().CopyToAsync(uploadData);
                     uploadData.Seek(0, SeekOrigin.Begin);

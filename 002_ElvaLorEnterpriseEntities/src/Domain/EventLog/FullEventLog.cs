@@ -39,8 +39,7 @@ namespace ElvaLor.Enterprise.Entities.Domain.EventLog
                 return null;
             }
 
-            // TimeZoneBias is not copied, so it stays 0 and OccurrenceTimeWithZone is UTC. A null
-            // ID becomes 0.
+            // A null ID becomes 0.
             return new FullEventLog
             {
                 ID = eventLog.ID.GetValueOrDefault(),
@@ -53,6 +52,7 @@ namespace ElvaLor.Enterprise.Entities.Domain.EventLog
                 Task = eventLog.Task,
                 Opcode = eventLog.Opcode,
                 OccurrenceTime = eventLog.OccurrenceTime,
+                TimeZoneBias = eventLog.TimeZoneBias,
                 EventRecordID = eventLog.EventRecordID,
                 ExecutionProcessID = eventLog.ExecutionProcessID,
                 UserID = eventLog.UserID,

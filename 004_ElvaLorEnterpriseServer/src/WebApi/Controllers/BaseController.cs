@@ -131,7 +131,9 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         {
             if (!String.IsNullOrEmpty(description))
                 HttpContext.Features.Get<IHttpResponseFeature>().ReasonPhrase = description;
-            return obj.ToActionResult(null);
+            ContentResult ret = (ContentResult)obj.ToActionResult(null);
+            ret.StatusCode = code;
+            return ret;
         }
         /// <summary>
         /// Generates a response for simple type.
@@ -174,6 +176,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                     = Newtonsoft.Json.TypeNameHandling.All
             });
             ret.Content = ret.Content.Replace(", System.Private.CoreLib", "");
+            ret.StatusCode = code;
             return ret;
         }
 
@@ -189,7 +192,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         {
             if (!String.IsNullOrEmpty(description))
                 HttpContext.Features.Get<IHttpResponseFeature>().ReasonPhrase = description;
-            return obj.ToActionResult(new Newtonsoft.Json.JsonSerializerSettings
+            ContentResult ret = (ContentResult)obj.ToActionResult(new Newtonsoft.Json.JsonSerializerSettings
             {
                 ReferenceLoopHandling
                     = Newtonsoft.Json.ReferenceLoopHandling.Serialize,
@@ -198,6 +201,8 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                 TypeNameHandling
                     = Newtonsoft.Json.TypeNameHandling.Objects,
             });
+            ret.StatusCode = code;
+            return ret;
         }
 
         /// <summary>

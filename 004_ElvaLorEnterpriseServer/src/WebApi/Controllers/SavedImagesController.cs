@@ -265,6 +265,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             // only when none remain, so a partly permitted list still starts a compare on the
             // permitted ones.
             clients = clients.Where(p => helper.CheckClientAccess(orgUnitId, p).CanModify).ToList();
+            dto.ClientIds = clients.Select(p => p.ID).ToArray();
 
             if (!clients.Any())
             {
