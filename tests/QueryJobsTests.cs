@@ -68,10 +68,10 @@ namespace ElvaLor.Enterprise.Tests
         /// Starts a long query, checks that its id cannot be taken again while its result waits,
         /// reads the result once finished and checks that it can be read only once.
         /// </summary>
-        private async Task<JArray> LongOp(AuthenticationHeaderValue session, string start, string track)
+        private async Task<JArray> LongOp(AuthenticationHeaderValue session, string start, string track, string tables = "")
         {
             var id = Guid.NewGuid();
-            string body = $"{{\"LongOpID\":\"{id}\",\"FromId\":0,\"Count\":1000000}}";
+            string body = $"{{{tables}\"LongOpID\":\"{id}\",\"FromId\":0,\"Count\":1000000}}";
             Assert.Equal(HttpStatusCode.OK, (await server.Send(session, HttpMethod.Put, start, body)).StatusCode);
             Assert.Equal(HttpStatusCode.InternalServerError, (await server.Send(session, HttpMethod.Put, start, body)).StatusCode);
 
@@ -91,8 +91,10 @@ namespace ElvaLor.Enterprise.Tests
         {
             var agent = DatabaseFixture.AddAgent();
             Event settings, scan;
+            string record = Unique("logon"), name = Unique("operator");
             using (var db = new LogEntities(false))
             {
+                db.EventLogs.Add(new EventLog { ClientID = agent.ID, Channel = "Security", EventID = 4624, Level = "Information", OccurrenceTime = DateTime.UtcNow, Message = record });
                 settings = new Event { ClientID = agent.ID, EventId = 1, Disc = "ChangingSettingsEvent", OccurrenceTime = DateTime.UtcNow, Message = Unique("settings") };
                 scan = new Event { ClientID = agent.ID, EventId = 2, Disc = "VirusScanEvent", OccurrenceTime = DateTime.UtcNow, Message = Unique("scan") };
                 db.Events.AddRange(settings, scan);
@@ -100,7 +102,8 @@ namespace ElvaLor.Enterprise.Tests
                 db.InfectedPaths.Add(new InfectedPath { Event = scan, Path = "C:\\Temp", InfectedFiles = new List<InfectedFile> { new InfectedFile { Name = "eicar.com", Virus = "EICAR-Test" } } });
                 db.SaveChanges();
             }
-            var session = await server.Login();
+            DatabaseFixture.CreateAccount(name, DatabaseFixture.AdminHash, EntitiesResources.NewAdminRoleName);
+            var session = await server.Login(name);
             // without a session the permission check answers before the action's own "no session id"
             Assert.Equal(HttpStatusCode.Unauthorized, (await server.Send(null, HttpMethod.Put, "api/events/filteredevents", $"{{\"LongOpID\":\"{Guid.NewGuid()}\"}}")).StatusCode);
 
@@ -120,10 +123,23 @@ namespace ElvaLor.Enterprise.Tests
             var denied = await server.Send(child, HttpMethod.Get, $"api/events/infected/{scan.ID}");
             Assert.Equal((HttpStatusCode.Forbidden, "access denied"), (denied.StatusCode, denied.ReasonPhrase));
 
-            // integrated events are registered and stay in progress until aborted
+            // integrated events: one list with the items of the chosen tables; the log-in is recorded by the security-events worker shortly
+            const string all = "\"EventsTable\":true,\"SecurityEventsTable\":true,\"EventLogsTable\":true,";
+            bool IsLogin(JToken e) => (string)e["EventAccountName"] == name && (int)e["Action"] == (int)SecurityEventAction.Login;
+            var items = new JArray();
+            for (int i = 0; i < 20 && !items.Any(IsLogin); i++, await Task.Delay(250))
+                items = await LongOp(session, "api/events/integratedevents", "api/events/trackedop", all);
+            Assert.Contains(items, IsLogin);
+            Assert.Equal(new[] { settings.Message, scan.Message, record }.OrderBy(m => m),
+                items.Where(e => (string)e["ClientGUID"] == agent.GUID.ToString()).Select(e => (string)e["Message"]).OrderBy(m => m));
+            var logs = await LongOp(session, "api/events/integratedevents", "api/events/trackedop", "\"EventLogsTable\":true,");
+            Assert.Contains(logs, e => (string)e["Message"] == record);
+            Assert.All(logs, e => Assert.StartsWith(typeof(Entities.Domain.EventLog.FullEventLog).FullName + ",", (string)e["$type"]));
+            Assert.DoesNotContain(await LongOp(child, "api/events/integratedevents", "api/events/trackedop", all), e => (string)e["ClientGUID"] == agent.GUID.ToString());
+
+            // an aborted query is gone, whether or not it had finished
             var id = Guid.NewGuid();
-            Assert.Equal(HttpStatusCode.OK, (await server.Send(session, HttpMethod.Put, "api/events/integratedevents", $"{{\"EventsTable\":true,\"LongOpID\":\"{id}\",\"FromId\":0,\"Count\":10}}")).StatusCode);
-            Assert.Equal((int)TrackedRequestOnServer.TrackedRequestState.trs_InProgress, (int)(await Track(session, $"api/events/trackedop/{id}"))["State"]);
+            Assert.Equal(HttpStatusCode.OK, (await server.Send(session, HttpMethod.Put, "api/events/integratedevents", $"{{{all}\"LongOpID\":\"{id}\",\"FromId\":0,\"Count\":10}}")).StatusCode);
             Assert.Equal(HttpStatusCode.OK, (await server.Send(session, HttpMethod.Get, $"api/events/abortop/{id}")).StatusCode);
             Assert.Equal((int)TrackedRequestOnServer.TrackedRequestState.trs_NotFound, (int)(await Track(session, $"api/events/trackedop/{id}"))["State"]);
         }

@@ -11,6 +11,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using NLog;
 using ElvaLor.Enterprise.Entities;
+using ElvaLor.Enterprise.Entities.Domain.EventLog;
 using ElvaLor.Enterprise.Entities.DTO;
 using ElvaLor.Enterprise.Framework;
 using ElvaLor.Enterprise.Framework.Server;
@@ -278,13 +279,60 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             LongOpTrackerOnServer.Instance.AddTrackedRequest(dto.LongOpID, requestData.RequestSessionIdHash);
 
             var helper = new CascadeAccessHelper(Context);
+            var orgUnitId = (int) HttpContext.Items[Resources.OrgUnitId];
             var clients = Context.Clients
                 .Include(p => p.OrganizationUnit).ToList()
-                .Where(p => helper.CheckClientAccess((int) HttpContext.Items[Resources.OrgUnitId], p).CanView)
+                .Where(p => helper.CheckClientAccess(orgUnitId, p).CanView)
                 .Select(p => p.ID)
                 .ToList();
 
+            var dtoIntegrated = (IntegratedEventsRequest) dto.Clone();
+            ThreadPool.QueueUserWorkItem(_ => GetIntegratedEventsImpl(dtoIntegrated, clients, orgUnitId));
+
             return GenerateAResponse();
+        }
+
+        /// <summary>
+        /// Reads the chosen tables as filteredevents, eventlog and secevent read them, each with
+        /// FromId and Count, and finishes the operation with one list of their items.
+        /// </summary>
+        private void GetIntegratedEventsImpl(IntegratedEventsRequest dto, IEnumerable<int> allowedClients, int orgUnitId)
+        {
+            var result = new List<object>();
+            try
+            {
+                using var context = new LogEntities(false);
+                var clients = context.Clients.Include(p => p.OrganizationUnit).ToList();
+                if (dto.EventsTable)
+                {
+                    var events = context.Events.Where(e => allowedClients.Contains(e.ClientID)).Skip(dto.FromId).Take(dto.Count).ToList()
+                        .Select(p => FullEvent.FromEventAndClient(p, clients.SingleOrDefault(c => c.ID == p.ClientID))).ToList();
+                    ProcessChangingSettingsEvents(events);
+                    result.AddRange(events);
+                }
+
+                if (dto.SecurityEventsTable)
+                {
+                    var helper = new CascadeAccessHelper(context);
+                    result.AddRange(context.SecurityEvents.Include(se => se.OrganizationUnit).ToList()
+                        .Where(se => helper.CheckSecEventAccess(orgUnitId, se).CanView).Skip(dto.FromId).Take(dto.Count));
+                }
+
+                if (dto.EventLogsTable)
+                {
+                    result.AddRange(context.EventLogs.Where(e => allowedClients.Contains(e.ClientID)).Skip(dto.FromId).Take(dto.Count).ToList()
+                        .Select(p => FullEventLog.FromEventLogAndClient(p, clients.SingleOrDefault(c => c.ID == p.ClientID))));
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.Error($@"Failed to get integrated events: {e}");
+                result.Clear();
+            }
+            finally
+            {
+                LongOpTrackerOnServer.Instance.FinishRequest(dto.LongOpID, result);
+            }
         }
 
         [HttpGet("trackedop/{id}")]
