@@ -19,7 +19,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Newtonsoft.Json.Linq;
-using Npgsql;
 using Xunit;
 using R = ElvaLor.Enterprise.Entities.Properties.Resources;
 using TS = ElvaLor.Enterprise.Entities.Domain.Tasks.ClientInfoTaskStatus;
@@ -176,17 +175,21 @@ namespace ElvaLor.Enterprise.Tests
         }
 
         [Fact]
-        public void DailyHousekeepingRemovesUnusedClientsAndOldAccountsButNeedsSqlServerForClientEvents()
+        public void DailyHousekeepingRemovesUnusedClientsWithTheirRowsAndAppliesTheAccountPolicies()
         {
             var job = new DeleteUnusedSettingsJob(Accumulator);
             var unused = Agent();
-            string removedLongAgo = Unique("removed"), removedLately = Unique("removed");
+            string removedLongAgo = Unique("removed"), removedLately = Unique("removed"), expired = Unique("expired");
             Db(db =>
             {
                 var unit = db.GetDefaultUnit();
                 db.Clients.Single(c => c.ID == unused.ID).IsUsed = false;
+                db.Events.AddRange(NewEvent(unused.ID, 1), NewEvent(unused.ID, 2));
+                db.EventLogs.Add(new EventLog { ClientID = unused.ID, Channel = "Security", EventID = 4624, Level = "Information", OccurrenceTime = DateTime.UtcNow, Message = "m" });
+                db.Uploads.Add(new Upload { Type = UploadType.DLP_ScreensUpload, UserGUID = unused.GUID, Metadata = "m", UploadData = new byte[] { 1 } });
                 db.Accounts.Add(new Account { Name = removedLongAgo, OrganizationUnit = unit, RemovalTime = DateTime.UtcNow.AddDays(-1100) });
                 db.Accounts.Add(new Account { Name = removedLately, OrganizationUnit = unit, RemovalTime = DateTime.UtcNow.AddDays(-10) });
+                db.Accounts.Add(new Account { Name = expired, OrganizationUnit = unit, AccountValidTo = DateTime.UtcNow.AddDays(-1) });
             });
             bool Exists(Client c) { using var db = new LogEntities(false); return db.Clients.Any(x => x.ID == c.ID); }
 
@@ -194,22 +197,13 @@ namespace ElvaLor.Enterprise.Tests
             for (int i = 0; i < 10 && Exists(unused); i++)
                 job.Do();
 
-            using (var db = new LogEntities(false))
-            {
-                Assert.False(Exists(unused));
-                Assert.False(db.ClientInfoes.Any(i => i.ID == unused.ClientInfo.ID));
-                Assert.False(db.Accounts.Any(a => a.Name == removedLongAgo));
-                Assert.True(db.Accounts.Any(a => a.Name == removedLately));
-            }
-
-            // A client with events is purged by DELETE TOP (n) FROM [dbo].[Events]: SQL Server only.
-            var withEvents = Agent();
-            Db(db => { db.Events.Add(NewEvent(withEvents.ID)); db.Clients.Single(c => c.ID == withEvents.ID).IsUsed = false; });
-            Assert.Equal(PostgresErrorCodes.SyntaxError, Assert.IsType<PostgresException>(Record.Exception(job.Do)).SqlState);
-            Assert.True(Exists(withEvents));
-            Db(db => db.Events.RemoveRange(db.Events.Where(e => e.ClientID == withEvents.ID)));
-            job.Do();
-            Assert.False(Exists(withEvents));
+            using var check = new LogEntities(false);
+            Assert.False(Exists(unused));
+            Assert.False(check.ClientInfoes.Any(i => i.ID == unused.ClientInfo.ID));
+            Assert.False(check.Events.Any(e => e.ClientID == unused.ID) || check.EventLogs.Any(e => e.ClientID == unused.ID) || check.Uploads.Any(u => u.UserGUID == unused.GUID));
+            Assert.True(check.Accounts.Single(a => a.Name == expired).IsLocked);
+            Assert.False(check.Accounts.Any(a => a.Name == removedLongAgo));
+            Assert.True(check.Accounts.Any(a => a.Name == removedLately));
         }
 
         [Fact]

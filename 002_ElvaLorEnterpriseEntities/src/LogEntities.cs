@@ -219,8 +219,15 @@ namespace ElvaLor.Enterprise.Entities
             // ExecuteSqlRaw turns {0} and {1} into parameters, so the batch size and the ID are
             // not spliced into the SQL text. The raw delete skips the change tracker, so already
             // loaded Event entities are not updated.
+            // PostgreSQL has no DELETE TOP: there the same batch is picked with LIMIT in a subquery.
+            var isPostgreSql = Configuration.Current.Database.SqlProvider == SqlProvider.PostgreSQL;
             if (restEventsCount != 0)
-                Database.ExecuteSqlRaw(@"DELETE TOP ({0}) FROM [dbo].[Events] WHERE ClientID = {1}", 50000, client.ID);
+            {
+                if (isPostgreSql)
+                    Database.ExecuteSqlRaw(@"DELETE FROM ""Events"" WHERE ""ID"" IN (SELECT ""ID"" FROM ""Events"" WHERE ""ClientID"" = {1} LIMIT {0})", 50000, client.ID);
+                else
+                    Database.ExecuteSqlRaw(@"DELETE TOP ({0}) FROM [dbo].[Events] WHERE ClientID = {1}", 50000, client.ID);
+            }
 
             var restEventLogsCount =
                 EventLogs.Where(e => e.ClientID == client.ID)
@@ -228,7 +235,12 @@ namespace ElvaLor.Enterprise.Entities
                          .Count();
 
             if (restEventLogsCount != 0)
-                Database.ExecuteSqlRaw(@"DELETE TOP ({0}) FROM [dbo].[EventLogs] WHERE ClientID = {1}", 50000, client.ID);
+            {
+                if (isPostgreSql)
+                    Database.ExecuteSqlRaw(@"DELETE FROM ""EventLogs"" WHERE ""ID"" IN (SELECT ""ID"" FROM ""EventLogs"" WHERE ""ClientID"" = {1} LIMIT {0})", 50000, client.ID);
+                else
+                    Database.ExecuteSqlRaw(@"DELETE TOP ({0}) FROM [dbo].[EventLogs] WHERE ClientID = {1}", 50000, client.ID);
+            }
 
             // Uploads are linked to the client by GUID rather than by ID, so this count and delete
             // use client.GUID.
@@ -237,7 +249,12 @@ namespace ElvaLor.Enterprise.Entities
                        .Take(1000)
                        .Count();
             if (restUploadsOfClientCount != 0)
-                Database.ExecuteSqlRaw(@"DELETE TOP ({0}) FROM [dbo].[Uploads] WHERE UserGUID = {1}", 1000, client.GUID);
+            {
+                if (isPostgreSql)
+                    Database.ExecuteSqlRaw(@"DELETE FROM ""Uploads"" WHERE ""ID"" IN (SELECT ""ID"" FROM ""Uploads"" WHERE ""UserGUID"" = {1} LIMIT {0})", 1000, client.GUID);
+                else
+                    Database.ExecuteSqlRaw(@"DELETE TOP ({0}) FROM [dbo].[Uploads] WHERE UserGUID = {1}", 1000, client.GUID);
+            }
 
             // A count below the batch size means this pass deleted every remaining row of that
             // kind, so the client can go. For example, a count of 50000 events leaves the client
