@@ -70,25 +70,27 @@ namespace ElvaLor.Enterprise.Tests
             var other = DatabaseFixture.AddAgent();
             var screenGuid = Guid.NewGuid();
             string backupName = Unique("copy") + ".bak";
-            int taskId, imageId;
+            string imageName = Unique("image");
+            int otherTaskId;
             long eventId;
             using (var db = new LogEntities(false))
             {
                 var task = new ProfileInfoTask
                 {
                     CreationDate = DateTime.UtcNow, StartDate = DateTime.UtcNow, Status = ClientInfoTaskStatus.Pending, OrganizationUnit = db.GetDefaultUnit(),
-                    ClientTasks = new[] { agent, other }.Select(c => new ClientinfoClientTask { ClientInfoID = c.ClientInfo.ID, Status = ClientInfoTaskStatus.Pending }).ToList()
-                };
-                var snapshot = new SavedImagesTask
-                {
-                    TaskType = SavedImagesTask.SavedImagesTaskType.Default, ProgressState = SavedImagesTask.ProgressStates.Waiting, TargetClientID = agent.ID,
-                    Image = new SavedImage { Name = Unique("image"), Comment = "taken $CREATION_TIME", OrganizationUnitId = db.GetDefaultUnit().ID }
+                    ClientTasks = new[] { new ClientinfoClientTask { ClientInfoID = other.ClientInfo.ID, Status = ClientInfoTaskStatus.Pending } }
                 };
                 var evt = new Event { ClientID = agent.ID, EventId = 1, OccurrenceTime = DateTime.Now, Disc = "DlpVideoEvent", ScreenGuid = screenGuid, BackupFileName = backupName };
-                db.AddRange(task, snapshot, evt);
+                db.AddRange(task, evt);
                 db.SaveChanges();
-                (taskId, imageId, eventId) = (task.ID, snapshot.Image.ID, evt.ID);
+                (otherTaskId, eventId) = (task.ID, evt.ID);
             }
+            // J22: the console takes a saved image of the agent; the agent fetches its ProfileInfoTask, then uploads.
+            var session = await server.Login();
+            await Succeeds(server.Send(session, HttpMethod.Post, "api/savedImages/new", $"{{\"TargetClientID\":{agent.ID},\"Image\":{{\"Name\":\"{imageName}\",\"Comment\":\"\"}}}}"));
+            using var http = DatabaseFixture.Agent(agent.GUID);
+            var fetched = Assert.Single(JArray.Parse(await http.GetStringAsync($"api/tasks/{agent.GUID}")));
+            Assert.Equal("ProfileInfoTask", (string)fetched["Name"]);
 
             // Profile info: a ZIP whose entry is an object store (signature, 32-byte header, data).
             byte[] profile = BitConverter.GetBytes(12370169555311111083UL).Concat(new byte[24]).Concat(Encoding.UTF8.GetBytes("profile-data")).ToArray();
@@ -98,7 +100,6 @@ namespace ElvaLor.Enterprise.Tests
                 entry.Write(profile);
             byte[] screens = Guid.NewGuid().ToByteArray(), shadow = Encoding.UTF8.GetBytes("shadow " + backupName);
 
-            using var http = DatabaseFixture.Agent(agent.GUID);
             string uri = $"api/upload/{agent.GUID}";
             await Succeeds(http.PostAsync(uri, Upload(new { UploadType = UploadType.SwProfileInfoUpload }, "profileinfo", "profileinfo.zip", zip.ToArray())));
             await Succeeds(http.PostAsync(uri, Upload(new { UploadType = UploadType.DlpScreensUpload, ScreenGuid = screenGuid }, "data", "screens.bin", screens)));
@@ -112,13 +113,11 @@ namespace ElvaLor.Enterprise.Tests
             Assert.Equal("profile-data", File.ReadAllText(Path.Combine(server.DataFolder, $"ProfileInfo\\{agent.GUID}")));
             using (var db = new LogEntities(false))
             {
-                var states = db.ClientInfoClientTasks.Where(t => t.TaskID == taskId).ToDictionary(t => t.ClientInfoID, t => t.Status);
-                Assert.Equal(ClientInfoTaskStatus.Finished, states[agent.ClientInfo.ID]);
-                Assert.Equal(ClientInfoTaskStatus.Pending, states[other.ClientInfo.ID]);
-                Assert.Equal(profile, db.SavedImages.Single(i => i.ID == imageId).ImageData);
+                Assert.Equal(ClientInfoTaskStatus.Finished, db.ClientInfoClientTasks.Single(t => t.TaskID == (int)fetched["ID"]).Status);
+                Assert.Equal(ClientInfoTaskStatus.Pending, db.ClientInfoClientTasks.Single(t => t.TaskID == otherTaskId).Status);
+                Assert.Equal(profile, db.SavedImages.Single(i => i.Name == imageName).ImageData);
             }
 
-            var session = await server.Login();
             var list = JObject.Parse(await (await server.Send(session, HttpMethod.Get, $"api/upload/list/{eventId}")).Content.ReadAsStringAsync());
             var ids = list.Properties().Where(p => !p.Name.StartsWith("$")).Select(p => (int)p.Value).ToList();
             Assert.Equal(2, ids.Count);
