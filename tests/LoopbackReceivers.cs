@@ -80,4 +80,55 @@ namespace ElvaLor.Enterprise.Tests
 
         public void Dispose() => udp.Dispose();
     }
+
+    /// <summary>
+    /// Just enough HTTP on 127.0.0.1 to serve files: each GET is kept as its path and answered with
+    /// the file of that name, or 404, on a connection closed after the answer.
+    /// </summary>
+    public sealed class LoopbackHttp : IDisposable
+    {
+        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        public ConcurrentDictionary<string, byte[]> Files { get; } = new ConcurrentDictionary<string, byte[]>();
+        public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
+        public string Url => $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/";
+
+        public LoopbackHttp()
+        {
+            listener.Start();
+            _ = Task.Run(async () =>
+            {
+                while (true)
+                    _ = Task.Run(Serve(await listener.AcceptTcpClientAsync()));
+            });
+        }
+
+        /// <summary>An update server: a LastVersion file naming two module files.</summary>
+        public static LoopbackHttp UpdateServer()
+        {
+            var http = new LoopbackHttp();
+            http.Files["LastVersion.xml"] = Encoding.UTF8.GetBytes("<Updater><Modules><Module ProductId=\"2\" Version=\"2.1.0\" Name=\"a.bin\" />"
+                + "<Module ProductId=\"3\" Version=\"2.0.0\" Name=\"b.bin\" /></Modules></Updater>");
+            http.Files["a.bin"] = Guid.NewGuid().ToByteArray();
+            http.Files["b.bin"] = new byte[3000];
+            return http;
+        }
+
+        private Func<Task> Serve(TcpClient client) => async () =>
+        {
+            using (client)
+            using (var stream = client.GetStream())
+            {
+                var reader = new StreamReader(stream, Encoding.ASCII);
+                string path = (await reader.ReadLineAsync()).Split(' ')[1].TrimStart('/');
+                while (!string.IsNullOrEmpty(await reader.ReadLineAsync())) { }
+                Requests.Enqueue(path);
+                bool found = Files.TryGetValue(path, out byte[] body);
+                body ??= Array.Empty<byte>();
+                await stream.WriteAsync(Encoding.ASCII.GetBytes($"HTTP/1.1 {(found ? "200 OK" : "404 Not Found")}\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n"));
+                await stream.WriteAsync(body);
+            }
+        };
+
+        public void Dispose() => listener.Stop();
+    }
 }

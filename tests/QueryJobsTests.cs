@@ -240,14 +240,33 @@ namespace ElvaLor.Enterprise.Tests
                 Assert.Equal((HttpStatusCode.NotFound, "Update settings for component BaseDelta not found"), (unknown.StatusCode, unknown.ReasonPhrase));
 
                 Assert.Equal("true", await (await server.Send(session, HttpMethod.Get, "api/updates/SemaphoreStatus")).Content.ReadAsStringAsync());
-                // the update utility is not on this machine: the check is recorded as failed
-                var requested = await server.Send(session, HttpMethod.Get, "api/updates/RequestUpdate/AntiSpam");
-                Assert.Equal(("Updates requested", "true"), (requested.ReasonPhrase, await requested.Content.ReadAsStringAsync()));
-                var info = JArray.Parse(await (await server.Send(session, HttpMethod.Get, "api/updates/ActualInfo")).Content.ReadAsStringAsync())
-                    .Single(i => (int)i["ComponentName"] == (int)UpdateComponentName.AntiSpam);
-                Assert.Equal((int)ComponentUpdateStatus.Failed, (int)info["Status"]);
-                var history = JArray.Parse(await (await server.Send(session, HttpMethod.Get, "api/updates/History")).Content.ReadAsStringAsync());
-                Assert.Equal((int)info["Id"], (int)history.First(i => (int)i["ComponentName"] == (int)UpdateComponentName.AntiSpam)["Id"]);
+                async Task<JToken> Update(HttpMethod method, string uri)
+                {
+                    var answer = await server.Send(session, method, uri, method == HttpMethod.Put ? ((int)UpdateComponentName.AntiSpam).ToString() : null);
+                    Assert.Equal(("Updates requested", "true"), (answer.ReasonPhrase, await answer.Content.ReadAsStringAsync()));
+                    var info = JArray.Parse(await (await server.Send(session, HttpMethod.Get, "api/updates/ActualInfo")).Content.ReadAsStringAsync())
+                        .Single(i => (int)i["ComponentName"] == (int)UpdateComponentName.AntiSpam);
+                    var history = JArray.Parse(await (await server.Send(session, HttpMethod.Get, "api/updates/History")).Content.ReadAsStringAsync());
+                    Assert.Equal((int)info["Id"], (int)history.First(i => (int)i["ComponentName"] == (int)UpdateComponentName.AntiSpam)["Id"]);
+                    return info;
+                }
+                // no update server answers: the utility's error is recorded as failed
+                var failed = await Update(HttpMethod.Get, "api/updates/RequestUpdate/AntiSpam");
+                Assert.Equal((int)ComponentUpdateStatus.Failed, (int)failed["Status"]);
+                Assert.StartsWith("No update URL answered: http://127.0.0.1:9/", (string)failed["Message"]);
+
+                using var web = LoopbackHttp.UpdateServer();
+                components.Single(c => c.Name == UpdateComponentName.AntiSpam).Url = web.Url;
+                string destination = Path.Combine(server.DataFolder, "AntiSpam");
+                // a check fetches the module list alone
+                var check = await Update(HttpMethod.Get, "api/updates/RequestUpdate/AntiSpam");
+                Assert.Equal(("2.1.0", (int)ComponentUpdateStatus.Unknown), ((string)check["NewVersion"], (int)check["Status"]));
+                Assert.Equal(new[] { "LastVersion.xml" }, web.Requests);
+                Assert.False(Directory.Exists(destination));
+                var download = await Update(HttpMethod.Put, "api/updates/DownloadUpdate/AntiSpam");
+                Assert.Equal(("2.1.0", (int)ComponentUpdateStatus.Updated, 4), ((string)download["NewVersion"], (int)download["Status"], (int)download["UpdatesSize"]));
+                foreach (string file in new[] { "LastVersion.xml", "a.bin", "b.bin" })
+                    Assert.Equal(web.Files[file], File.ReadAllBytes(Path.Combine(destination, file)));
 
                 var notConfigured = await server.Send(session, HttpMethod.Put, "api/updates/DownloadUpdate/BaseDelta", ((int)UpdateComponentName.BaseDelta).ToString());
                 Assert.Equal(("Component not found", "false"), (notConfigured.ReasonPhrase, await notConfigured.Content.ReadAsStringAsync()));

@@ -358,13 +358,14 @@ namespace ElvaLor.Enterprise.Tests
         }
 
         [Fact]
-        public async Task ComponentAutoUpdateRunsNoUtilityHereAndItsWorkerIsRescheduledFromTheConsole()
+        public async Task ComponentAutoUpdateFetchesAsItsModeSaysAndItsWorkerIsRescheduledFromTheConsole()
         {
             var log = new NLog.Targets.MemoryTarget(Unique("log")) { Layout = "${message}" };
             NLog.LogManager.Configuration.AddRuleForAllLevels(log);
             NLog.LogManager.ReconfigExistingLoggers();
+            using var web = LoopbackHttp.UpdateServer();
             var components = Configuration.Current.UpdatesConfig.Components;
-            var component = new UpdateComponent { Name = UpdateComponentName.Modules, CheckPeriod = 15, Mode = ComponentUpdateMode.Disable, DestinationDir = "Modules" };
+            var component = new UpdateComponent { Name = UpdateComponentName.Modules, CheckPeriod = 15, Mode = ComponentUpdateMode.Disable, DestinationDir = "Modules", Url = web.Url };
             var service = server.Host.Services.GetServices<IHostedService>().OfType<WinService>().Single();
             var workers = (IList<ITimedWorker>)typeof(WinService).GetField("timedWorkers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
             var manager = server.Host.Services.GetRequiredService<IUpdatesManager>();
@@ -375,22 +376,31 @@ namespace ElvaLor.Enterprise.Tests
             {
                 components.Add(component);
                 workers.Add(worker);
+                // the start caches the last update info of every configured component
+                manager.Init();
 
                 job.Do();
                 Assert.Contains("Updates for component Modules is turned off", log.Logs);
-                Assert.DoesNotContain("Component Modules not found", log.Logs);
+                Assert.Empty(web.Requests);
                 component.Mode = ComponentUpdateMode.UpdateOnly;
                 job.Do();
-                // The update utility is a Windows program: here its start fails and the lock is released.
-                Assert.DoesNotContain("Component Modules not found", log.Logs);
+                Assert.Equal(new[] { "LastVersion.xml" }, web.Requests);
                 Assert.True(manager.CheckComponentsSemaphoreStatus());
 
-                var body = Newtonsoft.Json.JsonConvert.SerializeObject(new UpdateComponent { Name = UpdateComponentName.Modules, CheckPeriod = 5, DestinationDir = "Modules" });
+                var body = Newtonsoft.Json.JsonConvert.SerializeObject(new UpdateComponent
+                    { Name = UpdateComponentName.Modules, CheckPeriod = 5, Mode = ComponentUpdateMode.Auto, DestinationDir = "Modules", Url = web.Url });
                 var answer = await server.Send(await server.Login(), HttpMethod.Put, "api/updates/settings", body);
                 Assert.Equal("\"Update newCfg saved\"", await answer.Content.ReadAsStringAsync());
                 Assert.Equal(5, components.Single(c => c.Name == UpdateComponentName.Modules).CheckPeriod);
                 Assert.Contains("Reschedule timed worker Modules: new period 300", log.Logs);
                 Assert.Contains("Worker Modules rescheduled", log.Logs);
+
+                // the worker's tick downloads the modules now that the mode is Auto
+                worker.OnTimeElapsed(null);
+                foreach (string file in new[] { "LastVersion.xml", "a.bin", "b.bin" })
+                    Assert.Equal(web.Files[file], File.ReadAllBytes(Path.Combine(server.DataFolder, "Modules", file)));
+                var info = manager.GetAvailableUpdatesInfo().Single(i => i.ComponentName == UpdateComponentName.Modules);
+                Assert.Equal((ComponentUpdateStatus.Updated, "2.1.0"), (info.Status, info.NewVersion));
             }
             finally
             {

@@ -34,9 +34,7 @@ namespace ElvaLor.Enterprise.Framework
             // stays null.
             if (ComponentFolder != null)
             {
-                // The backslash separators are fixed in the string, so on non-Windows hosts they
-                // are not converted to path separators.
-                UpdateUtilFolder = Path.Combine(ComponentFolder, "Tools\\Updates\\");
+                UpdateUtilFolder = Path.Combine(ComponentFolder, "Tools", "Updates");
             }
 
             // determining program version
