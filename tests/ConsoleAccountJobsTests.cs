@@ -150,6 +150,21 @@ namespace ElvaLor.Enterprise.Tests
             Assert.NotNull(await StoredEvent(e => e.Action == SecurityEventAction.Unauthorize && e.EventAccountName == name && e.UnauthCause == UnauthorizeCause.AccountLocked));
         }
 
+        [Fact]
+        public async Task ParallelHeartbeatsAllAnswer()
+        {
+            // The pipeline hashes every request's session id through one shared hasher.
+            var session = await server.Login();
+            var answers = await Task.WhenAll(Enumerable.Range(0, 16).Select(_ => Task.Run(async () =>
+            {
+                var codes = new List<HttpStatusCode>();
+                for (int i = 0; i < 25; i++)
+                    codes.Add((await server.Send(session, HttpMethod.Put, "api/console/heartbeat")).StatusCode);
+                return codes;
+            })));
+            Assert.All(answers.SelectMany(a => a), code => Assert.Equal(HttpStatusCode.OK, code));
+        }
+
         // Accounts met twice (e.g. through their roles) come as $ref; the serializer resolves them.
         private async Task<List<Account>> Listed(AuthenticationHeaderValue session) =>
             JsonConvert.DeserializeObject<List<Account>>(await (await server.Send(session, HttpMethod.Get, "api/accounts")).Content.ReadAsStringAsync(),

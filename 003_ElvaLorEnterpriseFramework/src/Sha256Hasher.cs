@@ -12,7 +12,8 @@ namespace ElvaLor.Enterprise.Framework
 
         private static string Compute(byte[] data)
         {
-            return BitConverter.ToString(Sha256.ComputeHash(data)).Replace("-", string.Empty).ToLower();
+            lock (Sha256)
+                return BitConverter.ToString(Sha256.ComputeHash(data)).Replace("-", string.Empty).ToLower();
         }
 
         public string Hash(string password)
