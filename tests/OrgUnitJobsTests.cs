@@ -113,10 +113,10 @@ namespace ElvaLor.Enterprise.Tests
             Assert.Equal(renamed, (string)changed["Name"]);
             Assert.Equal(otherStorageId, (int)Deref(changed, changed["NewStorage"])["Id"]);
 
-            // what A holds: a used and an unused client, an account with a session, a contact; B: an account with a session
+            // what A holds: a used and an unused client, an account with a session, a removed account, a contact; B: an account with a session
             var client = DatabaseFixture.AddAgent();
             var unused = DatabaseFixture.AddAgent();
-            string accountA = Unique("acc-a"), accountB = Unique("acc-b");
+            string accountA = Unique("acc-a"), accountB = Unique("acc-b"), removed = Unique("acc-r");
             int contactId;
             using (var db = new LogEntities(false))
             {
@@ -126,11 +126,12 @@ namespace ElvaLor.Enterprise.Tests
                 (unusedClient.OrganizationUnit, unusedClient.IsUsed) = (unitA, false);
                 var contact = new Contact { Name = Unique("contact"), Mail = "ops@example.test", OrganizationUnit = unitA };
                 db.Contacts.Add(contact);
-                foreach (var (account, unit) in new[] { (accountA, unitA), (accountB, db.OrganizationUnits.Single(u => u.ID == bId)) })
+                foreach (var (account, unit) in new[] { (accountA, unitA), (removed, unitA), (accountB, db.OrganizationUnits.Single(u => u.ID == bId)) })
                 {
                     DatabaseFixture.CreateAccount(account, DatabaseFixture.AdminHash, EntitiesResources.NewAdminRoleName);
                     db.Accounts.Single(c => c.Name == account).OrganizationUnit = unit;
                 }
+                db.Accounts.Single(c => c.Name == removed).RemovalTime = DateTime.Now;
                 db.SaveChanges();
                 contactId = contact.ID;
             }
@@ -164,7 +165,8 @@ namespace ElvaLor.Enterprise.Tests
             {
                 Assert.Equal(defaultId, db.OrganizationUnits.Include(u => u.ParentOrganizationUnit).Single(u => u.ID == bId).ParentOrganizationUnit.ID);
                 Assert.Equal(defaultId, db.Clients.Include(c => c.OrganizationUnit).Single(c => c.ID == client.ID).OrganizationUnit.ID);
-                Assert.Equal(defaultId, db.Accounts.Include(c => c.OrganizationUnit).Single(c => c.Name == accountA).OrganizationUnit.ID);
+                foreach (string account in new[] { accountA, removed })
+                    Assert.Equal(defaultId, db.Accounts.Include(c => c.OrganizationUnit).Single(c => c.Name == account).OrganizationUnit.ID);
                 Assert.Equal(defaultId, db.Contacts.Include(c => c.OrganizationUnit).Single(c => c.ID == contactId).OrganizationUnit.ID);
 
                 // no unit is its own ancestor; the default unit is a root

@@ -498,7 +498,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 
             //Replace parent for accounts
             var wrapper = new OrgUnitWrapper(orgUnit, Context);
-            foreach (var account in wrapper.GetAccounts())
+            foreach (var account in Context.Accounts.Include(p => p.OrganizationUnit).Where(u => u.OrganizationUnit.ID == orgUnit.ID).ToList())
             {
                 Logger.Trace("move account with name={0} to organization unit with name {1}", account.Name, parentOrgUnit.Name);
                 account.OrganizationUnit = parentOrgUnit;
