@@ -248,7 +248,7 @@ namespace ElvaLor.Enterprise.Tests
                 var settings = JToken.Parse(await (await server.Send(session, HttpMethod.Get, "api/updates/Settings")).Content.ReadAsStringAsync());
                 Assert.Equal(15, (int)settings["Components"].Single(c => (int)c["Name"] == (int)UpdateComponentName.AntiSpam)["CheckPeriod"]);
 
-                string put = "{\"Name\":" + (int)UpdateComponentName.AntiSpam + ",\"CheckPeriod\":5,\"Mode\":0,\"DestinationDir\":\"AntiSpam\",\"Url\":\"http://127.0.0.1:9/\",\"AdditionalUrls\":[],\"Proxy\":{\"Enabled\":0,\"Url\":\"\",\"Port\":0}}";
+                string put = "{\"Name\":" + (int)UpdateComponentName.AntiSpam + ",\"CheckPeriod\":5,\"Mode\":0,\"DestinationDir\":\"AntiSpam\",\"Url\":\"http://127.0.0.1:9/\",\"AdditionalUrls\":[],\"Proxy\":{\"Enabled\":0,\"Url\":\"127.0.0.1\",\"Port\":9,\"Username\":\"proxy\",\"Password\":\"secret\"}}";
                 Assert.Equal(HttpStatusCode.OK, (await server.Send(session, HttpMethod.Put, "api/updates/settings", put)).StatusCode);
                 settings = JToken.Parse(await (await server.Send(session, HttpMethod.Get, "api/updates/Settings")).Content.ReadAsStringAsync());
                 Assert.Equal(5, (int)settings["Components"].Single(c => (int)c["Name"] == (int)UpdateComponentName.AntiSpam)["CheckPeriod"]);
@@ -275,7 +275,7 @@ namespace ElvaLor.Enterprise.Tests
                 using var web = LoopbackHttp.UpdateServer();
                 components.Single(c => c.Name == UpdateComponentName.AntiSpam).Url = web.Url;
                 string destination = Path.Combine(server.DataFolder, "AntiSpam");
-                // a check fetches the module list alone
+                // a check fetches the module list alone, past the disabled proxy
                 var check = await Update(HttpMethod.Get, "api/updates/RequestUpdate/AntiSpam");
                 Assert.Equal(("2.1.0", (int)ComponentUpdateStatus.Unknown), ((string)check["NewVersion"], (int)check["Status"]));
                 Assert.Equal(new[] { "LastVersion.xml" }, web.Requests);

@@ -197,10 +197,10 @@ namespace ElvaLor.Enterprise.Server.Updates
 
         private async Task<UtilUpdateResult> RunUpdate(UpdateComponent component, UpdateUtilAction action, UpdateUtilFlags flags)
         {
-       
+            var proxy = component.Proxy.Enabled == TrueFalseFlag.True ? component.Proxy : new ProxyConf();
             var result = await _util.Run(component, action, flags | UpdateUtilFlags.Dump,
-                component.Proxy.Url, component.Proxy.Port, component.Proxy.Username,
-                component.Proxy.Password);
+                proxy.Url, proxy.Port, proxy.Username,
+                proxy.Password);
             return result;
         }
 
