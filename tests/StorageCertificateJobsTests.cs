@@ -202,6 +202,23 @@ namespace ElvaLor.Enterprise.Tests
         }
 
         [Fact]
+        public async Task StartPromotesThePreparedCaWhenTheCaFileIsGoneAndKeepsIt()
+        {
+            var session = await server.Login();
+            Assert.Equal(HttpStatusCode.Accepted, (await server.Send(session, HttpMethod.Post, "api/certificates/gennewca")).StatusCode);
+            string newPem = (string)(await Json(await server.Send(session, HttpMethod.Get, "api/certificates/canew")))["Certificate"];
+            var agent = DatabaseFixture.AddAgent();
+            using var client = DatabaseFixture.Agent(agent.GUID);
+
+            File.Delete(Path.Combine(server.DataFolder, "ca.pem"));
+            CertificatesManager.CheckCertificatesChain();
+            CertificatesManager.CheckCertificatesChain();
+            Assert.Equal(newPem, (string)(await Json(await server.Send(session, HttpMethod.Get, "api/certificates/ca")))["Certificate"]);
+            Assert.False(File.Exists(Path.Combine(server.DataFolder, "ca_new.pem")));
+            Assert.Equal(HttpStatusCode.OK, (await client.GetAsync($"api/certificates/{agent.GUID}")).StatusCode);
+        }
+
+        [Fact]
         public async Task AgentsAreLinkedToConsoleAccounts()
         {
             var session = await server.Login();
@@ -243,7 +260,8 @@ namespace ElvaLor.Enterprise.Tests
             Assert.Equal(new[] { "adam", "zoe" }, byClient.Select(u => (string)u["SamAccountName"]));
             var all = await Json(await server.Send(session, HttpMethod.Get, "api/windowsaccounts/getlocalusers"));
             Assert.Contains(all, u => (string)u["UserSID"] == "S-1-5-21-1-1002" && (string)u["Client"]?["GUID"] == agent.GUID.ToString());
-            Assert.Equal(HttpStatusCode.InternalServerError, (await server.Send(session, HttpMethod.Get, "api/windowsaccounts/getlocaluser/nohost/S-1-0")).StatusCode);
+            var unknown = await server.Send(session, HttpMethod.Get, "api/windowsaccounts/getlocaluser/nohost/S-1-0");
+            Assert.Equal((HttpStatusCode.OK, "null"), (unknown.StatusCode, await unknown.Content.ReadAsStringAsync()));
         }
     }
 }

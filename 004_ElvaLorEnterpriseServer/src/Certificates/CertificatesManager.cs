@@ -409,6 +409,10 @@ namespace ElvaLor.Enterprise.Server.Certificates
 			// is still returned.
 			Configuration.Current.CaCertificate = Configuration.Current.CaNewCertificate;
 			Configuration.Current.CaNewCertificate = null;
+			if (Configuration.Current.CaCertificate?.Name == Resources.CACertNewName)
+			{
+				Configuration.Current.CaCertificate.Name = Resources.CACertName;
+			}
 			Configuration.Current.Save();
 
 			// The old file is deleted first because File.Move throws when the destination exists.

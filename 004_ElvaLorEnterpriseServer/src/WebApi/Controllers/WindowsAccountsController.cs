@@ -66,7 +66,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                                             .ThenInclude(p => p.ClientInfo)
                                         .SingleOrDefault(p => p.Client.ClientInfo.FullDNS == computerName && p.UserSID == userSid);
 
-                Logger.Trace("Return user ={0}", usersCatalog.SamAccountName);
+                Logger.Trace("Return user ={0}", usersCatalog?.SamAccountName);
 
                 return GenerateAResponse(usersCatalog);
             }
