@@ -153,6 +153,11 @@ namespace ElvaLor.Enterprise.Tests
                 Assert.Equal("CYCLIC_MOVING", cyclic.ReasonPhrase);
             }
 
+            // A's log-in event names A and is stored by the security-events worker; let it land first
+            for (int i = 0; i < 20; i++, await Task.Delay(250))
+                using (var db = new LogEntities(false))
+                    if (db.SecurityEvents.Any(e => e.OrganizationUnitId == aId && e.Action == SecurityEventAction.Login))
+                        break;
             var ownUnit = await server.Send(session, HttpMethod.Delete, $"api/orgunit/{defaultId}");
             Assert.Equal("ACCESS_DENIED", ownUnit.ReasonPhrase);
             Assert.Equal(HttpStatusCode.OK, (await server.Send(session, HttpMethod.Delete, $"api/orgunit/{aId}")).StatusCode);
