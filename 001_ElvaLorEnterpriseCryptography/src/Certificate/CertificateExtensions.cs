@@ -118,11 +118,9 @@ namespace ElvaLor.Enterprise.Cryptography.Certificate
             {
                 try
                 {
-                    // The key is attached to a fresh exportable copy and exported as PFX; a key
-                    // marked non-exportable makes the export throw, which is reported as false.
-                    var temp = new X509Certificate2(certificate.Export(X509ContentType.Cert), (string)null, X509KeyStorageFlags.PersistKeySet | X509KeyStorageFlags.Exportable) { PrivateKey = certificate.PrivateKey };
-
-                    temp.Export(X509ContentType.Pfx);
+                    // The certificate with its key is exported as PFX; a key marked
+                    // non-exportable makes the export throw, which is reported as false.
+                    certificate.Export(X509ContentType.Pfx);
 
                     return true;
                 }
