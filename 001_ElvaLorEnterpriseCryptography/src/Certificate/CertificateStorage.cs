@@ -107,9 +107,9 @@ namespace ElvaLor.Enterprise.Cryptography.Certificate
             X509Certificate2 x509;
             try
             {
-                // The extension check is case-sensitive, so ".PFX" and any other extension go to
+                // The extension check ignores case, so any extension other than ".pfx" goes to
                 // the PEM reader.
-                if (Path.GetExtension(certPathname) == ".pfx")
+                if (string.Equals(Path.GetExtension(certPathname), ".pfx", StringComparison.OrdinalIgnoreCase))
                     x509 = new X509Certificate2(certPathname, certPassword);
                 else
                     x509 = LoadFromPem(certPathname, certPassword);
