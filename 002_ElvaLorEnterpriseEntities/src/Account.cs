@@ -67,7 +67,7 @@ namespace ElvaLor.Enterprise.Entities
         {
             var hashes = GetOldPasswordHashes();
             if (hashes.Count == 0) return false;
-            int index = hashes.IndexOf(hash);
+            int index = hashes.LastIndexOf(hash);
             // Only the newest limit hashes count: with 10 stored and limit 3, only indexes 7 to 9
             // match.
             return index >= 0 && index >= hashes.Count - limit;
