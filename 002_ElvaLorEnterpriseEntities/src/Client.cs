@@ -45,10 +45,11 @@ namespace ElvaLor.Enterprise.Entities
 
         public void MoveToOrgUnit(OrganizationUnit orgUnit)
         {
+            bool wasCustomStorage = ClientInfo.StorageType == StorageType.CustomStorage;
             ClientInfo.StorageType = StorageType.OrgUnitsStorage;
-            // Only active or inactive clients are made to wait for settings, and only when the new
-            // unit's storage differs.
-            if (IsWorkingClient() && NewSettingsAssigned(orgUnit))
+            // Only active or inactive clients are made to wait for settings, and only when they leave
+            // custom storage or the new unit's storage differs.
+            if (IsWorkingClient() && (wasCustomStorage || NewSettingsAssigned(orgUnit)))
             {
                 ClientInfo.ApplyState = ApplyStates.APPLY_STATE_WAITING.ToString();
             }
