@@ -27,6 +27,8 @@ namespace ElvaLor.Enterprise.Entities
             var heartBeat = Client.OrganizationUnit.NewStorage.GetStorage().GetSetting<int?>(Properties.Resources.Heartbeat, ClientType.Common);
 
             // Elapsed time since the client last reported.
+            if (Client.ClientInfo.OccurrenceTime == null)
+                return false;
             TimeSpan elapsedTimeFromLastOccurrence = (TimeSpan)(now - Client.ClientInfo.OccurrenceTime);
             double elapsedSeconds = elapsedTimeFromLastOccurrence.TotalSeconds;
 
