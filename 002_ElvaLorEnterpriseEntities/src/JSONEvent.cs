@@ -116,7 +116,7 @@ namespace ElvaLor.Enterprise.Entities
             // Flags; a missing Flags becomes 0.
             eventData.ActionStringID = eventData.EventType != EventType.PolicyViolationEvent
                 ? EventEntry.ActionStringID
-                : NotificationHelper.GetTypeIdString((int)EventEntry.Flags);
+                : NotificationHelper.GetTypeIdString((int)(EventEntry.Flags ?? 0));
 
             return eventData;
         }
