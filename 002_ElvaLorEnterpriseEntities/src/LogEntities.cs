@@ -260,7 +260,7 @@ namespace ElvaLor.Enterprise.Entities
             // kind, so the client can go. For example, a count of 50000 events leaves the client
             // in place for another call, while a count of 12000 events and 0 uploads lets the
             // client be removed in this pass.
-            if (restEventsCount < 50000 && restUploadsOfClientCount < 1000)
+            if (restEventsCount < 50000 && restEventLogsCount < 50000 && restUploadsOfClientCount < 1000)
             {
                 // ClientInfo is removed explicitly as well as by cascade, so the tracked graph
                 // stays consistent before SaveChanges.
