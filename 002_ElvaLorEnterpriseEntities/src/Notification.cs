@@ -34,12 +34,13 @@ namespace ElvaLor.Enterprise.Entities
         /// </summary>
         public Notice BuildNotice(out string commonHeader)
         {
-            // This call runs before BuildBody on the next line, so a rule that caches its header
-            // returns the header from its previous build, or empty on the first.
+            var body = NotificationRule.BuildBody();
+            // This call runs after BuildBody, so a rule that caches its header returns the header
+            // from this build.
             commonHeader = NotificationRule.GetCommonHeader();
             // Contacts are copied into a list so the notice does not depend on the tracked
             // collection.
-            return new Notice(NotificationRule.BuildBody(), Theme, Contacts.ToList());
+            return new Notice(body, Theme, Contacts.ToList());
         }
 
         public void ClearCache(LogEntities context)

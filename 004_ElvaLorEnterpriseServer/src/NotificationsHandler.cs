@@ -55,15 +55,7 @@ namespace ElvaLor.Enterprise.Server
                         continue;
                     }
 
-                    var notice = notification.BuildNotice(out var commonHeader);
-
-                    // BuildNotice reads the header before the rule builds the body; afterwards the
-                    // rule holds the header of this very build.
-                    var header = notification.NotificationRule.GetCommonHeader();
-                    if (String.IsNullOrEmpty(header))
-                    {
-                        header = commonHeader;
-                    }
+                    var notice = notification.BuildNotice(out var header);
 
                     notification.ClearCache(_context);
                     notification.UpdateTime();
