@@ -27,7 +27,7 @@ namespace ElvaLor.Enterprise.Entities
 
         public static string GetDescriptionForReport(Event e)
         {
-            var occurenceTimeFormat = e.OccurrenceTimeWrapper.IsOffsetSpecified ? "{0:yyyy-MM-dd hh:mm:ssK}" : "{0:yyyy-MM-dd hh:mm:ss}";
+            var occurenceTimeFormat = e.OccurrenceTimeWrapper.IsOffsetSpecified ? "{0:yyyy-MM-dd HH:mm:ssK}" : "{0:yyyy-MM-dd HH:mm:ss}";
             var time = string.Format(occurenceTimeFormat, e.OccurrenceTimeWrapper.Time);
             var header = string.Format("{0}: {1}{4}{2}: {3}{4}{5}: {6}{4}{7}: {8}{4}",
                                        Resources.EventIdString, e.EventId,
