@@ -247,9 +247,9 @@ namespace ElvaLor.Enterprise.Entities
 		public bool SetLogicalConnections()
 		{
 			UpgradeStorage();
-			SetLogicalConnectionsInAcls();
+			var aclsLinked = SetLogicalConnectionsInAcls();
 			SetLogicalConnectionsInGroups();
-			return true;
+			return aclsLinked;
 		}
 
 		/// <summary>
@@ -347,6 +347,11 @@ namespace ElvaLor.Enterprise.Entities
 		/// <returns>True if setting present</returns>
 		public bool SettingPresent<T>(string key, ClientType clientType)
         {
+            var setting = GetFirstSetting(key, clientType);
+            if (setting == null || !SettingTypeMap.Map.ContainsKey((SettingType)setting.Type) || SettingTypeMap.Map[(SettingType)setting.Type] != typeof(T))
+            {
+                return false;
+            }
             return GetSetting<T>(key, clientType) != null;
         }
 
