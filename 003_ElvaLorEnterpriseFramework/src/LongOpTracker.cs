@@ -151,9 +151,18 @@ namespace ElvaLor.Enterprise.Framework
                     object result = null;
                     bool needToReport = false;
 
-                    // A check that throws ends the whole tick; later requests are skipped and
-                    // nothing is removed.
-                    var args = requests[id].PerformCheck(id);
+                    // A check that throws is handled like a null result: the request is reported
+                    // and removed, and later requests are still checked.
+                    TrackedRequestOnClient.CheckArgs args;
+                    try
+                    {
+                        args = requests[id].PerformCheck(id);
+                    }
+                    catch (Exception ex)
+                    {
+                        LogManager.GetCurrentClassLogger().Error(ex, $"Check of long request '{id}' failed");
+                        args = null;
+                    }
 
                     if (args != null)
                     {
