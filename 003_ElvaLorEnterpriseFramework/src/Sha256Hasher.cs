@@ -73,7 +73,10 @@ namespace ElvaLor.Enterprise.Framework
 
         public String Hash(byte[] buffer, int offset, int count)
         {
-            return BitConverter.ToString(Sha256.ComputeHash(buffer, offset, count)).Replace("-", string.Empty).ToLower();
+            lock (Sha256)
+            {
+                return BitConverter.ToString(Sha256.ComputeHash(buffer, offset, count)).Replace("-", string.Empty).ToLower();
+            }
         }
     }
 }
