@@ -137,6 +137,7 @@ namespace ElvaLor.Enterprise.Server.Certificates
 				if (ca == null || ca.IsExpired())
 				{
 					GenerateCaCertificate();
+					ca = GetCaCertificate(true);
 				}
 			}
 			
@@ -173,6 +174,7 @@ namespace ElvaLor.Enterprise.Server.Certificates
 						.Where(ci => ci.Client.IsUsed && ci.CertificateIssuedBy != null && ci.CertificateIssuedBy == false)
 						.ToList()
 						.ForEach(ci => { ci.CertificateIssuedBy = true; });
+					ctx.SaveChanges();
 				}
 			}
 
@@ -429,6 +431,7 @@ namespace ElvaLor.Enterprise.Server.Certificates
 				// become true.
 				ctx.ClientInfoes.Where(ci => ci.Client.IsUsed && ci.CertificateIssuedBy != null).ToList()
 						.ForEach(ci => ci.CertificateIssuedBy = ci.CertificateIssuedBy == true ? (bool?)null : true);
+				ctx.SaveChanges();
 				Logger.Info("All newCA configuration moved to CA");
 			}
 
