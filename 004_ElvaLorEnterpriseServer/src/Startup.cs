@@ -1,3 +1,4 @@
+using System;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Controllers;
@@ -6,6 +7,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using ElvaLor.Enterprise.Server.Handlers;
 using ElvaLor.Enterprise.Server.SecurityEventsLog;
 using ElvaLor.Enterprise.Server.Updates;
@@ -33,6 +35,7 @@ namespace ElvaLor.Enterprise.Server
                     options.SerializerSettings.ReferenceLoopHandling = ReferenceLoopHandling.Serialize;
                     options.SerializerSettings.PreserveReferencesHandling = PreserveReferencesHandling.Objects;
                     options.SerializerSettings.TypeNameHandling = TypeNameHandling.Objects;
+                    options.SerializerSettings.SerializationBinder = new ProgramTypesBinder();
                 })
                 .Services.Replace(ServiceDescriptor.Transient<IControllerActivator, DefaultControllersActivator>());
         }
@@ -54,6 +57,21 @@ namespace ElvaLor.Enterprise.Server
             {
                 endpoints.MapControllers();
             });
+        }
+
+        /// <summary>
+        /// A $type named in a request body is honoured only for the types of this program's own
+        /// assemblies.
+        /// </summary>
+        private class ProgramTypesBinder : DefaultSerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = base.BindToType(assemblyName, typeName);
+                if (!type.Assembly.GetName().Name.StartsWith("ElvaLor.Enterprise."))
+                    throw new JsonSerializationException($"Type {typeName} is not allowed.");
+                return type;
+            }
         }
     }
 }
