@@ -72,7 +72,7 @@ namespace ElvaLor.Enterprise.Server
 				{
 					// Both values are seconds and Timer wants milliseconds, e.g. OnceAtDay 86400 s
 					// becomes 86,400,000 ms.
-					timer.Change(firstInterval * 1000, workPeriod * 1000);
+					timer.Change(firstInterval * 1000L, workPeriod * 1000L);
 				}
 				else
 				{
