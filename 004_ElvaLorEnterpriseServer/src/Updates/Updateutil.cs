@@ -33,7 +33,7 @@ namespace ElvaLor.Enterprise.Server.Updates
                     url += '/';
                 }
 
-                url = component.AdditionalUrls.Aggregate(url, (current, u) => $"{current};{u}{(u.LastOrDefault() != '/' ? '/' : ' ')}");
+                url = component.AdditionalUrls.Aggregate(url, (current, u) => $"{current};{u}{(u.LastOrDefault() != '/' ? "/" : "")}");
 
                 string strAction = string.Empty;
                 string backup = string.Empty;
