@@ -634,7 +634,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 
 			if (account.PasswordHash != passwordHash || (Configuration.Current.AccountPolicy.TwoFactorAuth && account.TokenHash != tokenHash))
 			{
-				return GenerateAResponse(403, "ACCESS_DENIED", account);
+				return GenerateAResponse(403, "ACCESS_DENIED");
 			}
 			return GenerateAResponse(account);
 		}
