@@ -318,7 +318,12 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 				return ResponseANotFoundError(new[] { notification.ID }, "Contacts");
 			}
 
-			notification.OrganizationUnit = Context.OrganizationUnits.Include(p => p.NewStorage).SingleOrDefault(p => p.ID == notification.OrganizationUnit.ID);
+			notification.OrganizationUnit = Context.OrganizationUnits.Include(p => p.NewStorage).Include(p => p.ParentOrganizationUnit).SingleOrDefault(p => p.ID == notification.OrganizationUnit.ID);
+			if (notification.OrganizationUnit != null && !new CascadeAccessHelper(Context).CheckOrgUnitAccess(orgUnitID, notification.OrganizationUnit).CanModify)
+			{
+				Logger.Error("Org Unit with name {0} cannot be accessed by this user", notification.OrganizationUnit.Name);
+				return GenerateAResponse(403, "ACCESS_DENIED", existingNotification);
+			}
 
 			// Assignment OrgUnitConnectionControlRule property for OrgUnitConnectionControlRule. 
 			if (notification.NotificationRule is OrgUnitConnectionControlRule)
