@@ -212,7 +212,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         public IActionResult PutContiguousGroups([FromBody] ContiguousGroup[] newGroups)
         {
             Logger.Trace("Putting contiguous groups...");
-            var contiguous = Context.ContiguousGroups.ToList();
+            var contiguous = Context.ContiguousGroups.Include(p => p.Units).ThenInclude(u => u.ParentOrganizationUnit).ToList();
             Logger.Trace("Total groups:{0}", contiguous.Count);
             var callerId = ((int)HttpContext.Items[Resources.OrgUnitId]);
             var helper = new CascadeAccessHelper(Context);
