@@ -32,6 +32,8 @@ namespace ElvaLor.Enterprise.Entities
             {                
                 var heartBeat = client.OrganizationUnit.NewStorage.GetStorage().GetSetting<int?>(Properties.Resources.Heartbeat, ClientType.Common);
 
+                if (client.ClientInfo.OccurrenceTime == null)
+                    continue;
                 TimeSpan elapsedTimeFromLastOccurrence = (TimeSpan)(now - client.ClientInfo.OccurrenceTime);
                 double elapsedSeconds = elapsedTimeFromLastOccurrence.TotalSeconds;
 
