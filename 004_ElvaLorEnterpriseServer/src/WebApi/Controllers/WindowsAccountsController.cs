@@ -479,7 +479,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                     if ((account.PasswordHash != userInfo.SoftControlOldPasswordHash) || 
                         (accountPolicies.TwoFactorAuth && account.TokenHash != userInfo.SoftControlTokenHash))
                     {
-                        return GenerateAResponse(403, "ACCESS_DENIED", account);
+                        return GenerateAResponse(403, "ACCESS_DENIED");
                     }
 
                     if (account.ContainsOldPasswordHash(userInfo.SoftControlPasswordHash, accountPolicies.ForbidOldPasswordCount))
@@ -534,7 +534,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                     if ((account.PasswordHash != userInfo.SoftControlPasswordHash) || 
                         (accountPolicies.TwoFactorAuth && account.TokenHash != userInfo.SoftControlTokenHash))
                     {
-                        return GenerateAResponse(403, "ACCESS_DENIED", account);
+                        return GenerateAResponse(403, "ACCESS_DENIED");
                     }
 
                     foreach (var winUserInfo in userInfo.WindowsUsers)
