@@ -131,10 +131,6 @@ namespace ElvaLor.Enterprise.Cryptography.Certificate
         {
             try
             {
-                // Re-imports the public part with PersistKeySet and Exportable, then attaches the
-                // private key, so the Pfx export can include the key.
-                certificate = new X509Certificate2(certificate.Export(X509ContentType.Cert), (string)null,
-                    X509KeyStorageFlags.PersistKeySet | X509KeyStorageFlags.Exportable) { PrivateKey = certificate.PrivateKey };
                 // A null or empty password writes an unprotected PFX.
                 File.WriteAllBytes(filename, string.IsNullOrEmpty(password)
                     ? certificate.Export(X509ContentType.Pfx)
