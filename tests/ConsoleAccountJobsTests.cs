@@ -274,6 +274,12 @@ namespace ElvaLor.Enterprise.Tests
                 Refused(await LogIn(name, p1), HttpStatusCode.Unauthorized, "INCORRECT_LOGIN_OR_PASSWORD");
                 await server.Login(name, p2);
                 Refused(await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, p2, p2)), (HttpStatusCode)409, "3");
+                // A password used again after leaving the window is judged by its newest use.
+                policy.ForbidOldPasswordCount = 1;
+                foreach (var (from, to) in new[] { (p2, p1), (p1, p2), (p2, p1) })
+                    Assert.Equal(HttpStatusCode.OK, (await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, from, to))).StatusCode);
+                Refused(await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, p1, p1)), (HttpStatusCode)409, "1");
+                Assert.Equal(HttpStatusCode.OK, (await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, p1, p2))).StatusCode);
 
                 Assert.Equal(HttpStatusCode.OK, (await server.Send(null, HttpMethod.Put, "api/accounts/passwordwin", PasswordChange(name, p2, p3, "encrypted"))).StatusCode);
                 var changed = Stored(name);
@@ -307,7 +313,9 @@ namespace ElvaLor.Enterprise.Tests
             Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
             var account = JToken.Parse(await answer.Content.ReadAsStringAsync());
             Assert.Equal((name, EntitiesResources.ObserverRoleName), ((string)account["Name"], (string)account["Roles"].Single()["Name"]));
-            Refused(await server.Console.GetAsync($"api/accounts/userinfo/{name}/wrong/none"), HttpStatusCode.Forbidden, "ACCESS_DENIED");
+            var denied = await server.Console.GetAsync($"api/accounts/userinfo/{name}/wrong/none");
+            Refused(denied, HttpStatusCode.Forbidden, "ACCESS_DENIED");
+            Assert.DoesNotContain(hash, await denied.Content.ReadAsStringAsync());
             Refused(await server.Console.GetAsync($"api/accounts/userinfo/{Unique("nobody")}/{hash}/none"), HttpStatusCode.NotFound, "ACCOUNT_NOT_FOUND");
 
             using (var db = new LogEntities(false))

@@ -200,6 +200,26 @@ namespace ElvaLor.Enterprise.Tests
         }
 
         [Fact]
+        public void ConnectionRulesFireForClientsSilentPastThePeriodAndSkipClientsThatNeverReported()
+        {
+            using var db = new LogEntities(false);
+            var unit = new OrganizationUnit { NewStorage = db.GetDefaultStorage() };
+            Client LastSeen(DateTime? time)
+            {
+                var client = new Client { OrganizationUnit = unit, ClientInfo = new ClientInfo { OccurrenceTime = time } };
+                unit.Clients.Add(client);
+                return client;
+            }
+            var silent = LastSeen(DateTime.Now.AddHours(-1));
+            Assert.True(new ClientConnectionControlRule { Client = silent, Period = 600 }.CacheNotEmpty());
+            Assert.True(new OrgUnitConnectionControlRule { OrgUnit = unit, Period = 600 }.CacheNotEmpty());
+
+            var neverReported = LastSeen(null);
+            Assert.False(new ClientConnectionControlRule { Client = neverReported, Period = 600 }.CacheNotEmpty());
+            Assert.False(new OrgUnitConnectionControlRule { OrgUnit = unit, Period = 600 }.CacheNotEmpty());
+        }
+
+        [Fact]
         public void DenyRuleCachesDeniedLaunchesOfClientsItsUnitSeesAndClearCacheEmptiesIt()
         {
             int ownerId, strangerId;
