@@ -1,49 +1,38 @@
-using System;
-using System.Collections.Generic;
 using System.Xml.Serialization;
-using System.ComponentModel.DataAnnotations.Schema;
-using ElvaLor.Enterprise.Cryptography;
 
-namespace ElvaLor.Enterprise.Entities 
+namespace ElvaLor.Enterprise.Entities
 {
-    /// <summary>
-    /// One console login, with its start time and time of last request.
-    /// </summary>
-    public class Session
-    {
-        public Guid SessionId { get; set; }
+	/// <summary>
+	/// Class to hold serialized users
+	/// </summary>
+	public class User
+	{
+		[XmlIgnore]
+		public int Id { get; set; }
 
-        public virtual Account SessionAccount { get; set; }
+		/// <summary>
+		/// User sid
+		/// </summary>
+		[XmlAttribute("sid")]
+		public string Sid { get; set; }
 
-        public string SessionIp { get; set; }
+		/// <summary>
+		/// User name
+		/// </summary>
+		[XmlAttribute("name")]
+		public string Name { get; set; }
 
-        public DateTime StartTime { get; set; }
+		/// <summary>
+		/// The name attribute is left out when Name is null or empty.
+		/// </summary>
+		public bool ShouldSerializeName()
+		{
+			return !string.IsNullOrEmpty(Name);
+		}
 
-        public DateTime LastRequestTime { get; set; }
-
-        public virtual ICollection<ConsoleNotification> ConsoleNotifications { get; set; }
-    }
-
-    public class SMTPServer
-    {
-        public int ID { get; set; }
-
-        public string Server { get; set; }
-
-        /// <summary>
-        /// Null when no port is stored.
-        /// </summary>
-        public short? Port { get; set; }
-
-        public string UserLogin { get; set; }
-
-        /// <summary>
-        /// Kept as a plain string on the entity.
-        /// </summary>
-        public string UserPassword { get; set; }
-
-        public string Email { get; set; }
-
-        public bool UseSSL { get; set; }
-    }
+		public User Clone()
+		{
+			return new User {Id = Id, Sid = Sid, Name = Name};
+		}
+	}
 }
