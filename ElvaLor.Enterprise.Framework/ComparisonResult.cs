@@ -149,9 +149,8 @@ namespace ElvaLor.Enterprise.Framework
         /// </summary>
         public ProfileInfoItem(BinaryReader br)
         {
-            const int noOfBytesHash = SHA256_DIGEST_SIZE;
             //_profileItemDataBlock32
-            byte[] buf = br.ReadBytes(noOfBytesHash);
+            byte[] buf = br.ReadBytes(SHA256_DIGEST_SIZE);
 
             // The hash becomes uppercase hex without dashes: 32 bytes give 64 characters.
             Hash = BitConverter.ToString(buf).Replace("-", "");

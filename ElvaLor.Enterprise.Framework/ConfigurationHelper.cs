@@ -95,16 +95,16 @@ namespace ElvaLor.Enterprise.Framework
             }
 
             // The data folder takes priority over the current directory.
-            string ret1 = Path.Combine( AppDataFolder, filename );
-            if (File.Exists( ret1 ))
-                return ret1;
+            string appDataPath = Path.Combine( AppDataFolder, filename );
+            if (File.Exists( appDataPath ))
+                return appDataPath;
 
             if (File.Exists(fullFilename))
                 return fullFilename;
 
             // If neither exists, the data-folder path is returned so that a new file is created
             // there.
-            return ret1;
+            return appDataPath;
         }
     }
 }

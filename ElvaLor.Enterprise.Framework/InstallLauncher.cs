@@ -34,10 +34,10 @@ namespace ElvaLor.Enterprise.Framework
                 if ( String.IsNullOrWhiteSpace(commands) )
                 {
                     // use default command line
-                    string tempPath = string.Format("{0}{1}", Path.GetTempPath(), "update_installation_log.txt");
+                    string logPath = string.Format("{0}{1}", Path.GetTempPath(), "update_installation_log.txt");
                     // Quotes are stripped from both paths so they cannot break out of the quoted
                     // arguments; a null path becomes empty.
-                    commands = string.Format( "-i \"{0}\" /l*vx \"{1}\"", (msiPath ?? string.Empty).Replace("\"", string.Empty), tempPath.Replace("\"", string.Empty) );
+                    commands = string.Format( "-i \"{0}\" /l*vx \"{1}\"", (msiPath ?? string.Empty).Replace("\"", string.Empty), logPath.Replace("\"", string.Empty) );
 
                     Logger.Info("Launch installer with default command line: {0}", commands);
                 }

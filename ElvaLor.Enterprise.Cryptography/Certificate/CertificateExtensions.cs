@@ -156,19 +156,19 @@ namespace ElvaLor.Enterprise.Cryptography.Certificate
             var domain = prop.DomainName;
             // The FQDN falls back to the bare host name when no domain is set, so the set may just
             // keep one entry.
-            var fqdns = string.IsNullOrWhiteSpace(domain) ? prop.HostName : prop.HostName + "." + domain;
+            var fqdn = string.IsNullOrWhiteSpace(domain) ? prop.HostName : prop.HostName + "." + domain;
 
-            Logger.Debug("DnsName: " + fqdns);
-            dnsNames.Add(fqdns);
+            Logger.Debug("DnsName: " + fqdn);
+            dnsNames.Add(fqdn);
 
             foreach (var nic in NetworkInterface.GetAllNetworkInterfaces())
             {
-                var nicPrefix = nic.GetIPProperties().DnsSuffix;
+                var dnsSuffix = nic.GetIPProperties().DnsSuffix;
 
-                if (!string.IsNullOrEmpty(nicPrefix))
+                if (!string.IsNullOrEmpty(dnsSuffix))
                 {
-                    Logger.Debug("DnsName: " + prop.HostName + "." + nicPrefix);
-                    dnsNames.Add(prop.HostName + "." + nicPrefix);
+                    Logger.Debug("DnsName: " + prop.HostName + "." + dnsSuffix);
+                    dnsNames.Add(prop.HostName + "." + dnsSuffix);
                 }
 
                 // Loopback, IPv6 link-local and IPv4 link-local addresses are left out because

@@ -38,7 +38,7 @@ namespace ElvaLor.Enterprise.Cryptography.Certificate
 
             // All DNS names come before all IP addresses in the SAN, the order IsCurrentServer
             // compares against.
-            GeneratorByMs binder = new(caCertificate, GeneratorByMs.CertificateType.End)
+            GeneratorByMs generator = new(caCertificate, GeneratorByMs.CertificateType.End)
             {
                 SignAlgorithm = "SHA384withRSA",
                 ExtendedKeyUsage = new OidCollection { eku },
@@ -47,15 +47,15 @@ namespace ElvaLor.Enterprise.Cryptography.Certificate
 
             foreach (var dnsName in dnsNames)
             {
-                binder.SanList.AddDnsName(dnsName);
+                generator.SanList.AddDnsName(dnsName);
             }
 
             foreach (var ipAddress in ipAddresses)
             {
-                binder.SanList.AddIpAddress(ipAddress);
+                generator.SanList.AddIpAddress(ipAddress);
             }
 
-            return binder.Certificate;
+            return generator.Certificate;
         }
 
         public static X509Certificate2 GenerateClientCertificate(X509Certificate2 caCertificate, Guid? guid = null)
@@ -176,12 +176,12 @@ namespace ElvaLor.Enterprise.Cryptography.Certificate
                 notBefore -= notBefore.TimeOfDay;
                 // SHA-256 is what actually signs the request; SignAlgorithm is never read here.
                 var request = new CertificateRequest(Subject, rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-                var binderTo = notBefore.AddYears(Duration);
+                var notAfter = notBefore.AddYears(Duration);
                 // A child is never valid past its issuer's expiry, so the end date is capped at
                 // the issuer's NotAfter.
-                if (_issuer is not null && binderTo > _issuer.NotAfter)
+                if (_issuer is not null && notAfter > _issuer.NotAfter)
                 {
-                    binderTo = _issuer.NotAfter;
+                    notAfter = _issuer.NotAfter;
                 }
 
                 request.CertificateExtensions.Add(
@@ -210,14 +210,14 @@ namespace ElvaLor.Enterprise.Cryptography.Certificate
 
                 // Eight random bytes serve as the serial; a self-signed root gets its serial from
                 // CreateSelfSigned instead.
-                byte[] binderSerialNumber = new byte[8];
-                RandomNumberGenerator.Fill(binderSerialNumber);
+                byte[] serialNumber = new byte[8];
+                RandomNumberGenerator.Fill(serialNumber);
 
                 var cert = _certificateType switch
                 {
-                    CertificateType.RootCa => request.CreateSelfSigned(notBefore, binderTo),
-                    CertificateType.IntermediateCa => request.Create(_issuer, notBefore, binderTo, binderSerialNumber),
-                    CertificateType.End => request.Create(_issuer, notBefore, binderTo, binderSerialNumber),
+                    CertificateType.RootCa => request.CreateSelfSigned(notBefore, notAfter),
+                    CertificateType.IntermediateCa => request.Create(_issuer, notBefore, notAfter, serialNumber),
+                    CertificateType.End => request.Create(_issuer, notBefore, notAfter, serialNumber),
                     _ => throw new ArgumentOutOfRangeException()
                 };
 

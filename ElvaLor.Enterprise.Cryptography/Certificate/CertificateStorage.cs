@@ -63,8 +63,7 @@ namespace ElvaLor.Enterprise.Cryptography.Certificate
                 // out of the result.
                 var certificates = store.Certificates.Find(X509FindType.FindByThumbprint, thumbprint, validOnly);
 
-                X509Certificate2 x509 = certificates.Cast<X509Certificate2>().FirstOrDefault();
-                return x509;
+                return certificates.Cast<X509Certificate2>().FirstOrDefault();
             }
             finally
             {
@@ -87,8 +86,7 @@ namespace ElvaLor.Enterprise.Cryptography.Certificate
             Logger.Trace("Loading certificate from storage: Name = " + thumbprint);
             // Only valid certificates are returned, so an expired certificate with this thumbprint
             // yields null.
-            X509Certificate2 x509 = LoadFromWindowsStorageByThumbprint(thumbprint, StoreLocation.LocalMachine, storeName, true);
-            return x509;
+            return LoadFromWindowsStorageByThumbprint(thumbprint, StoreLocation.LocalMachine, storeName, true);
         }
 
 
@@ -302,8 +300,7 @@ namespace ElvaLor.Enterprise.Cryptography.Certificate
                 return new X509Certificate2(c).CopyWithPrivateKey(key);
             }
 
-            var cn = DotNetUtilities.ToX509Certificate(bcCert);
-            return new X509Certificate2(cn);
+            return new X509Certificate2(DotNetUtilities.ToX509Certificate(bcCert));
         }
 
         #endregion

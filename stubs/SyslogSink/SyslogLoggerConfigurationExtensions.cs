@@ -16,8 +16,8 @@ namespace Serilog.Sinks.Syslog
             SyslogFormat format, Facility facility, object batchConfig, string outputTemplate, LogEventLevel restrictedToMinimumLevel,
             string messageIdPropertyName, string sourceHost, Func<LogEventLevel, Severity> severityMapping, ITextFormatter formatter)
         {
-            var messages = new Rfc5424Formatter(appName, facility, messageIdPropertyName, sourceHost, severityMapping, formatter);
-            return config.Sink(new SyslogSink(messages, new UdpSyslogTransport(host, port)), restrictedToMinimumLevel);
+            var messageFormatter = new Rfc5424Formatter(appName, facility, messageIdPropertyName, sourceHost, severityMapping, formatter);
+            return config.Sink(new SyslogSink(messageFormatter, new UdpSyslogTransport(host, port)), restrictedToMinimumLevel);
         }
 
         public static LoggerConfiguration TcpSyslog(this LoggerSinkConfiguration config, string host, int port, string appName,
@@ -26,8 +26,8 @@ namespace Serilog.Sinks.Syslog
             string messageIdPropertyName, object batchConfig, string sourceHost, Func<LogEventLevel, Severity> severityMapping,
             ITextFormatter formatter)
         {
-            var messages = new Rfc5424Formatter(appName, facility, messageIdPropertyName, sourceHost, severityMapping, formatter);
-            return config.Sink(new SyslogSink(messages, new TcpSyslogTransport(host, port, secureProtocols, certValidationCallback)), restrictedToMinimumLevel);
+            var messageFormatter = new Rfc5424Formatter(appName, facility, messageIdPropertyName, sourceHost, severityMapping, formatter);
+            return config.Sink(new SyslogSink(messageFormatter, new TcpSyslogTransport(host, port, secureProtocols, certValidationCallback)), restrictedToMinimumLevel);
         }
     }
 }
