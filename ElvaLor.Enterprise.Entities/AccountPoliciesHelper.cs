@@ -41,8 +41,8 @@ namespace ElvaLor.Enterprise.Entities
             if (policy.DoLockUnused)
             {            
                 var utcNow = DateTime.UtcNow;
-                var removeUnusedLimit = TimeSpan.FromDays(policy.LockUnusedAfterDays);
-                var line = utcNow - removeUnusedLimit;
+                var lockUnusedLimit = TimeSpan.FromDays(policy.LockUnusedAfterDays);
+                var line = utcNow - lockUnusedLimit;
 
                 var accounts = m_context.Accounts.Include(p => p.Roles).Where(Account.IsNotRemoved)
                     .Where(p => p.LastActivityTime != null && p.LastActivityTime < line).ToList();

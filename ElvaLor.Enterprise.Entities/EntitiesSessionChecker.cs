@@ -33,7 +33,7 @@ namespace ElvaLor.Enterprise.Entities
                     session.LastRequestTime = DateTime.Now;
                     await context.SaveChangesAsync();
 
-                    var authData1 = new AuthorizationInfo
+                    var authInfo = new AuthorizationInfo
                     {
                         SessionId = session.SessionId,
                         Username = session.SessionAccount.Name,
@@ -41,7 +41,7 @@ namespace ElvaLor.Enterprise.Entities
                         Permissions = session.SessionAccount.GetPermissions(),
                         OrgUnitId = session.SessionAccount.OrganizationUnit?.ID ?? 0
                     };
-                    return new AuthorizationResult(AuthorizationError.NoError, authData1);
+                    return new AuthorizationResult(AuthorizationError.NoError, authInfo);
                 }
                 catch (Exception exc)
                 {

@@ -21,10 +21,10 @@ namespace ElvaLor.Enterprise.Entities
             {
                 if (Data != null)
                 {
-                    var name = Xml<Storage>.FromString(Data);
-                    name.SetLogicalConnections();
-                    name.CreateAceOrderInAcls();
-                    return name.NamedGroups.First().Name;
+                    var storage = Xml<Storage>.FromString(Data);
+                    storage.SetLogicalConnections();
+                    storage.CreateAceOrderInAcls();
+                    return storage.NamedGroups.First().Name;
                 }
                 return null;
             }

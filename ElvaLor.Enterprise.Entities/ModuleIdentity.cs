@@ -34,7 +34,7 @@ namespace ElvaLor.Enterprise.Entities
         public int AccountValue
         {
             get => (int)Account;
-            set => Account = value == 2
+            set => Account = value == (int)ProcessAccount.AccountSandBox
                 ? ProcessAccount.AccountSandBox
                 : ProcessAccount.AccountDefault;
         }

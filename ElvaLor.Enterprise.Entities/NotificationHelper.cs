@@ -115,8 +115,8 @@ namespace ElvaLor.Enterprise.Entities
         {
             var rules = entities.NotificationRules.Include(p => p.Notification).ThenInclude(p => p.OrganizationUnit)
                     .OfType<T>();
-            var wrapper = new CascadeAccessHelper(entities);
-            foreach (var eventRule in rules.ToList().Where(eventRule => wrapper.CheckClientAccess(eventRule.Notification.OrganizationUnit.ID, entities.Clients.Include(p => p.OrganizationUnit).SingleOrDefault(p => p.ID == evnt.ClientID)).CanView))
+            var accessHelper = new CascadeAccessHelper(entities);
+            foreach (var eventRule in rules.ToList().Where(eventRule => accessHelper.CheckClientAccess(eventRule.Notification.OrganizationUnit.ID, entities.Clients.Include(p => p.OrganizationUnit).SingleOrDefault(p => p.ID == evnt.ClientID)).CanView))
             {
                 eventRule.Notify(evnt);
             }

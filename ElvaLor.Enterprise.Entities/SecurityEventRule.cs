@@ -104,8 +104,8 @@ namespace ElvaLor.Enterprise.Entities
             foreach (var @event in events)
             {
                 // The timezone offset is printed only when the source time carried one.
-                var now = string.Format(@event.OccurrenceTimeWrapper.IsOffsetSpecified ? "{0:yyyy-MM-dd HH:mm:ssK}" : "{0:yyyy-MM-dd HH:mm:ss}", @event.OccurrenceTimeWrapper.Time);
-                result += string.Format(Localization.Resources.SecurityEventNotifyFormat, @event.ID, now, NotificationHelper.GetDescriptionForReport(@event)) + Environment.NewLine;
+                var occurrenceTime = string.Format(@event.OccurrenceTimeWrapper.IsOffsetSpecified ? "{0:yyyy-MM-dd HH:mm:ssK}" : "{0:yyyy-MM-dd HH:mm:ss}", @event.OccurrenceTimeWrapper.Time);
+                result += string.Format(Localization.Resources.SecurityEventNotifyFormat, @event.ID, occurrenceTime, NotificationHelper.GetDescriptionForReport(@event)) + Environment.NewLine;
             }
 
             return result;

@@ -115,11 +115,11 @@ namespace ElvaLor.Enterprise.Entities
 
         public static NewStorage CreateDefaultStorage()
         {
-            var storage = new XmlSerializer(typeof(Storage));
+            var serializer = new XmlSerializer(typeof(Storage));
             Storage defaultStorage;
             using (var fsDefault = new StreamReader(ConfigurationHelper.GetFilePath("Server.Default.xml")))
             {
-                defaultStorage = storage.Deserialize(fsDefault) as Storage;
+                defaultStorage = serializer.Deserialize(fsDefault) as Storage;
             }
             // A file that does not deserialize as Storage yields null here, and Seed then saves an
             // organization unit whose NewStorage is null.

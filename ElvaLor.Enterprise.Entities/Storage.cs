@@ -127,14 +127,14 @@ namespace ElvaLor.Enterprise.Entities
 		{
 			foreach (var acl in Acls)
 			{
-				foreach (var ace in acl.GetRelationships())
+				foreach (var relationship in acl.GetRelationships())
 				{
 					// Aces may be null after deserialization, so the list is created before the
 					// first add.
 					acl.Aces ??= new List<Ace>();
 					try
 					{
-						acl.Aces.Add(Aces.First(a => a.Uid == ace.Uid));
+						acl.Aces.Add(Aces.First(a => a.Uid == relationship.Uid));
 					}
 					catch (InvalidOperationException)
 					{
@@ -405,7 +405,7 @@ namespace ElvaLor.Enterprise.Entities
 				index = Settings.Count(s => s.Key.IndexOf(Properties.Resources.ServerTarget, StringComparison.Ordinal) == 0);
 			}
 			AddSettingRaw($"{Properties.Resources.ServerTarget}{index}", (int)SettingType.String, ip, ClientType.Common);
-			AddSettingRaw($"{Properties.Resources.ServerCount}", (int)SettingType.Int32, $"{index+1}", ClientType.Common);
+			AddSettingRaw(Properties.Resources.ServerCount, (int)SettingType.Int32, $"{index+1}", ClientType.Common);
 		}
 
 		public void CleanServerIps(DbContext context = null)

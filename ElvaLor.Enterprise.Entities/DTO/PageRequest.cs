@@ -52,7 +52,7 @@ namespace ElvaLor.Enterprise.Entities.DTO
                 SecurityEventsTable = SecurityEventsTable,
                 EventLogsTable = EventLogsTable,
 
-                LongOpID = (new Guid(LongOpID.ToString())),
+                LongOpID = LongOpID,
                 FromId = FromId,
                 Count = Count
             };
