@@ -84,7 +84,6 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 				return GenerateAResponse(403, "ACCESS_DENIED", account);
 			}
 
-			var oldAccount = existingAccount;
 			if (existingAccount.Name != account.Name && AccountWithNameExists(account.Name))
 			{
 				Logger.Error("Account with name {0} already exists", account.Name);
@@ -182,7 +181,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 
 			Context.SaveChanges();
 
-			LogSecureEvent(oldAccount, SecurityEventAction.ModifyAccount, account.OrganizationUnit.ID);
+			LogSecureEvent(existingAccount, SecurityEventAction.ModifyAccount, account.OrganizationUnit.ID);
 			Logger.Trace("Account updated successfully");
 			return GenerateAResponse();
 		}

@@ -34,7 +34,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         /// <param name="guid">The unique identifier.</param>
         /// <returns>IActionResult.</returns>
         [HttpGet("{Guid}")]
-        [CustomAuthorize(framework: RolePermissions.ViewAgent)]
+        [CustomAuthorize(permissions: RolePermissions.ViewAgent)]
         public IActionResult IsCertificateNeedToRefresh(Guid guid)
         {
             Logger.Trace("Check certificate need update");
@@ -57,7 +57,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         /// <param name="guid">The unique identifier.</param>
         /// <returns>IActionResult.</returns>
         [HttpGet("generate/{Guid}")]
-        [CustomAuthorize(framework: RolePermissions.ViewAgent)]
+        [CustomAuthorize(permissions: RolePermissions.ViewAgent)]
         public IActionResult GetNewClientCertificate(Guid guid)
         {
             Logger.Trace("Generate new client certificate");
@@ -91,7 +91,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         }
 
         [HttpGet("ca")]
-        [CustomAuthorize(framework: RolePermissions.ModifyCertificates)]
+        [CustomAuthorize(permissions: RolePermissions.ModifyCertificates)]
         public IActionResult GetCaCertificate()
         {
             Logger.Trace("Return CA certificate");
@@ -99,7 +99,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         }
 
         [HttpGet("canew")]
-        [CustomAuthorize(framework: RolePermissions.ModifyCertificates)]
+        [CustomAuthorize(permissions: RolePermissions.ModifyCertificates)]
         public IActionResult GetCaNewCertificate()
         {
             Logger.Trace("Return CANew certificate");
@@ -113,7 +113,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         /// <param name="certupdstatus">if set to <c>true</c> [certupdstatus].</param>
         /// <returns>IActionResult.</returns>
         [HttpPut("{Guid}/{certupdstatus}")]
-        [CustomAuthorize(framework: RolePermissions.ViewAgent)]
+        [CustomAuthorize(permissions: RolePermissions.ViewAgent)]
         public IActionResult UpdateCertificateStatus(Guid guid, bool certupdstatus)
         {
             Logger.Trace("Change need cert update agent property");
@@ -148,7 +148,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         /// </summary>
         /// <param name="idList">Client identifiers</param>
         [HttpPut("")]
-        [CustomAuthorize(framework: RolePermissions.ModifyAgent)]
+        [CustomAuthorize(permissions: RolePermissions.ModifyAgent)]
         public IActionResult ChangeCertificatesStatus([FromBody] Int32[] idList)
         {
             Logger.Trace("Clients count = {0}", idList.Length);
@@ -157,7 +157,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                 return GenerateAResponse(StatusCodes.Status404NotFound, "AGENT_NOT_FOUND");
 
             var cHelper = new CascadeAccessHelper(this.Context);
-            Int32 currUOId = (Int32)this.HttpContext.Items[Resources.OrgUnitId];
+            Int32 orgUnitId = (Int32)this.HttpContext.Items[Resources.OrgUnitId];
             var clients = Context.Clients
                 .Where(p => idList.Contains(p.ID) && p.IsUsed)
                 .Include(p => p.ClientInfo)
@@ -165,7 +165,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 
             foreach (Client c in clients)
             {
-                if (!cHelper.CheckClientAccess(currUOId, c).CanModify)
+                if (!cHelper.CheckClientAccess(orgUnitId, c).CanModify)
                 {
                     Logger.Error("Client with name {0} cannot be modified by this user", c.Name);
                     continue;
@@ -189,7 +189,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         /// </summary>
         /// <returns>IActionResult.</returns>
         [HttpGet("calist")]
-        [CustomAuthorize(framework: RolePermissions.ViewAgent)]
+        [CustomAuthorize(permissions: RolePermissions.ViewAgent)]
         public IActionResult GetCaList()
         {
             Logger.Trace("Return full CA list");
@@ -225,7 +225,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         }
 
         [HttpGet("IsCaChangeRequired")]
-        [CustomAuthorize(framework: RolePermissions.ViewAgent)]
+        [CustomAuthorize(permissions: RolePermissions.ViewAgent)]
         public IActionResult IsCaChangeRequired()
         {
             var caNew = CertificatesManager.GetCaCertificate(false);
@@ -239,7 +239,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         /// </summary>
         /// <returns>IActionResult.</returns>
         [HttpPost("gennewca")]
-        [CustomAuthorize(framework: RolePermissions.ModifyAgent)]
+        [CustomAuthorize(permissions: RolePermissions.ModifyAgent)]
         public IActionResult GenerateAndSetNewCa()
         {
             Logger.Trace("Request to generate a new CA");
@@ -269,7 +269,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             {
                 return GenerateAResponse(StatusCodes.Status409Conflict, "Client's certificates issued by both CA and CANew");
             }
-            var caNewCert = CertificatesManager.GenerateCaNewCertificate();
+            var caNewThumbprint = CertificatesManager.GenerateCaNewCertificate();
             secAccumulator.LogEvent(new SecurityEvent
             {
                 Action = SecurityEventAction.GenerateCanew
@@ -283,7 +283,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             return GenerateAResponse(
                 StatusCodes.Status202Accepted,
                 String.Empty,
-                caNewCert);
+                caNewThumbprint);
         }
 
         /// <summary>
@@ -293,7 +293,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         /// <param name="caNewThumbprint">The canewthumbprint.</param>
         /// <returns>IActionResult.</returns>
         [HttpPut("selectca/{caThumbprint}/{caNewThumbprint?}")]
-        [CustomAuthorize(framework: RolePermissions.ModifyAgent)]
+        [CustomAuthorize(permissions: RolePermissions.ModifyAgent)]
         public IActionResult SelectCas(String caThumbprint, String caNewThumbprint = null)
         {
             Logger.Trace("Request to select CA and CA New");

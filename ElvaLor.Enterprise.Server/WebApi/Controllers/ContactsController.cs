@@ -161,14 +161,13 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                 return GenerateAResponse(StatusCodes.Status403Forbidden, "ACCESS_DENIED", contact);
             }
 
-            var oldContact = ct;
             // Only Name and Mail are copied from the request. The unit and other fields are
             // ignored, and units are changed through PutContactsOrgUnit.
             ct.Name = contact.Name;
             ct.Mail = contact.Mail;
             Context.SaveChanges();
             // The event is recorded under the contact's own unit, not the caller's.
-            LogSecureEvent(oldContact, SecurityEventAction.ModifyContact, ct.OrganizationUnit.ID);
+            LogSecureEvent(ct, SecurityEventAction.ModifyContact, ct.OrganizationUnit.ID);
             Logger.Trace("Contact updated successfully");
 
             return GenerateAResponse();

@@ -50,7 +50,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 			bool res = true;
 			using (var contextlogs = new LogEntities(false))
 			{
-				int timer = 0;
+				int addedCount = 0;
 				// True while no added event is waiting to be saved. An empty or fully skipped
 				// upload never calls SaveChanges and still returns 200.
 				bool reset = true;
@@ -62,12 +62,12 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 						reset = false;
 						oneEvent.ClientID = client.ID;
 						contextlogs.EventLogs.Add(oneEvent);
-						timer += 1;
+						addedCount += 1;
 						// Save every 100 added events so one SaveChanges never carries the whole
 						// upload. For example, 250 valid events are saved as 100, then 100, then
 						// 50 after the loop. Events that ToDBEvent turns into null are skipped and
 						// do not count toward the 100.
-						if ((0 == (timer % 100)))
+						if ((0 == (addedCount % 100)))
 						{
 							res = SaveToDb(contextlogs);
 							if (false == res)
@@ -112,7 +112,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 			var userOUId = (int)HttpContext.Items[Resources.OrgUnitId];
 
 			// Get list of clients, which this user can access
-			IEnumerable<int> clients = Context.Clients.Include(с => с.OrganizationUnit).ToList()
+			IEnumerable<int> clients = Context.Clients.Include(c => c.OrganizationUnit).ToList()
 								 .Where(p => accessHelper.CheckClientAccess(userOUId, p).CanView)
 								 .Select(p => p.ID)
 								 .ToList();
@@ -189,10 +189,10 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 
 				// A missing client gives null from SingleOrDefault. With no clients at all, events
 				// stays null.
-				var сlients = context.Clients.Include(p => p.OrganizationUnit).ToList();
+				var clients = context.Clients.Include(p => p.OrganizationUnit).ToList();
 				// Use client information from DB - to build event
-				if (сlients.Any())
-					events = dbEvents.Select(p => FullEventLog.FromEventLogAndClient(p, сlients.SingleOrDefault(c => c.ID == p.ClientID)))
+				if (clients.Any())
+					events = dbEvents.Select(p => FullEventLog.FromEventLogAndClient(p, clients.SingleOrDefault(c => c.ID == p.ClientID)))
 									 .ToList();
 			}
 			catch (Exception exc)
@@ -223,10 +223,10 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 				var dbEvents = context.EventLogs.Where(e => allowedClients.Contains(e.ClientID))
 									  .Skip(dto.FromId).Take(dto.Count)
 									  .ToList();
-				var сlients = context.Clients.Include(p => p.OrganizationUnit).ToList();
+				var clients = context.Clients.Include(p => p.OrganizationUnit).ToList();
 				// Use client information from DB - to build event
-				if (сlients.Any())
-					events = dbEvents.Select(p => FullEventLog.FromEventLogAndClient(p, сlients.SingleOrDefault(c => c.ID == p.ClientID)))
+				if (clients.Any())
+					events = dbEvents.Select(p => FullEventLog.FromEventLogAndClient(p, clients.SingleOrDefault(c => c.ID == p.ClientID)))
 									 .ToList();
 			}
 			catch (Exception exc)

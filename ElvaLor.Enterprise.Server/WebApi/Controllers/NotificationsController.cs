@@ -67,24 +67,24 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 		{
 			Logger.Trace("Id = {0}", id);
 
-			var clientInfo = Context.Clients.Where(p => p.ID == id).Include(p => p.ClientInfo)
+			var client = Context.Clients.Where(p => p.ID == id).Include(p => p.ClientInfo)
 				.Include(p => p.OrganizationUnit).ThenInclude(p => p.NewStorage)
 				.Include(p => p.OrganizationUnit).ThenInclude(p => p.ParentOrganizationUnit).FirstOrDefault();
 
-			if (clientInfo == null)
+			if (client == null)
 			{
-				return GenerateAResponse(404, "CLIENT_NOT_FOUND", clientInfo);
+				return GenerateAResponse(404, "CLIENT_NOT_FOUND", client);
 			}
 
 			// Cascade access check
 			var orgUnitID = (int)HttpContext.Items[ResPath.OrgUnitId];
-			if (!new CascadeAccessHelper(Context).CheckOrgUnitAccess(orgUnitID, clientInfo.OrganizationUnit).CanView)
+			if (!new CascadeAccessHelper(Context).CheckOrgUnitAccess(orgUnitID, client.OrganizationUnit).CanView)
 			{
 				Logger.Error("Client with id {0} cannot be accessed by this user", id);
 				return GenerateAResponse(403, "ACCESS_DENIED");
 			}
 
-			return GenerateAResponse(clientInfo);
+			return GenerateAResponse(client);
 		}
 
 		[HttpGet("organizationunit/{id:int}")]
@@ -93,7 +93,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 		{
 			Logger.Trace("Id = {0}", id);
 
-			var clientsNoStatus = Context.Clients.Where(client => client.IsUsed == false).ToList();
+			var unusedClients = Context.Clients.Where(client => client.IsUsed == false).ToList();
 			var curOrgUnit = Context.OrganizationUnits.Where(p => p.ID == id)
 				.Include(p => p.NewStorage).Include(p => p.Clients).Include(p => p.ParentOrganizationUnit).SingleOrDefault();
 
@@ -110,7 +110,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 				return GenerateAResponse(403, "ACCESS_DENIED", curOrgUnit);
 			}
 
-			curOrgUnit.Clients = curOrgUnit.Clients.Except(clientsNoStatus).ToList();
+			curOrgUnit.Clients = curOrgUnit.Clients.Except(unusedClients).ToList();
 			curOrgUnit.Storage = curOrgUnit.NewStorage.GetStorage();
 			return GenerateAResponse(curOrgUnit);
 		}

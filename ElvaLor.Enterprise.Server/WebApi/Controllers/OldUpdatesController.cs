@@ -54,11 +54,11 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         public FileStream LoadUpdateFile(int productId, Version version)
         {
             // More than one Modules component also makes SingleOrDefault throw.
-            UpdateComponent updatePath = Configuration.Current.UpdatesConfig.Components
+            UpdateComponent modulesComponent = Configuration.Current.UpdatesConfig.Components
                 .SingleOrDefault(p => p.Name == UpdateComponentName.Modules);
             // A missing Modules component is treated as "no update", giving 204 rather than an
             // error.
-            if (updatePath == null)
+            if (modulesComponent == null)
             {
                 Logger.Error("No modules updates found in configuration.");
                 return null;
@@ -67,13 +67,13 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             // At most one module for this product may be newer than the client, or SingleOrDefault
             // throws and the request ends in the general 404 handler. Missing version parts count
             // as lower, so a 2.1.0 module is newer than client 2.1.
-            LastVersion lastVersion = Xml<LastVersion>.Load(ConfigurationHelper.GenerateFilePathInAppData(Path.Combine(updatePath.DestinationDir, Resources.LastVersionFileName)));
+            LastVersion lastVersion = Xml<LastVersion>.Load(ConfigurationHelper.GenerateFilePathInAppData(Path.Combine(modulesComponent.DestinationDir, Resources.LastVersionFileName)));
             Logger.Trace("lastversion.xml loaded");
             // by version set latest file
-            UpdateModule firstFileOrDefault = lastVersion.Modules.SingleOrDefault(p => new Version(p.Version) > version && p.ProductId == productId);
+            UpdateModule newerModule = lastVersion.Modules.SingleOrDefault(p => new Version(p.Version) > version && p.ProductId == productId);
 
             // if no result -> fail
-            if (firstFileOrDefault == null)
+            if (newerModule == null)
             {
                 Logger.Trace("No modules founded that satisfy conditions: version higher than {0} and module product id = {1}", version, productId);
                 // Null is turned into a 204 No Content response by ConfigResponse.
@@ -82,8 +82,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 
             Logger.Trace("Update found! Streaming file...");
 
-            FileStream stream = System.IO.File.OpenRead(ConfigurationHelper.GenerateFilePathInAppData(Path.Combine(updatePath.DestinationDir, firstFileOrDefault.Name)));
-            return stream;
+            return System.IO.File.OpenRead(ConfigurationHelper.GenerateFilePathInAppData(Path.Combine(modulesComponent.DestinationDir, newerModule.Name)));
         }
 
         private IActionResult ConfigResponse(FileStream update)

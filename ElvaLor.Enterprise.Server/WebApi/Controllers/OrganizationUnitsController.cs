@@ -63,14 +63,14 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             // NullReferenceException.
             Logger.Trace("Create new organization unit: name = {0}, settings id = {1}", orgUnit.Name, orgUnit.Storage.Id);
 
-            var storages = Context.ActualStorages.SingleOrDefault(p => p.Id == orgUnit.Storage.Id);
-            if (storages == null)
+            var storage = Context.ActualStorages.SingleOrDefault(p => p.Id == orgUnit.Storage.Id);
+            if (storage == null)
             {
                 return GenerateAResponse(404, "STORAGE_NOT_FOUND");
             }
             // Storage in the body carries only the requested id. The persisted link is NewStorage,
             // so Storage is nulled before the add.
-            orgUnit.NewStorage = storages;
+            orgUnit.NewStorage = storage;
             orgUnit.Storage = null;
 
             var orgUnitId = (int)HttpContext.Items[Resources.OrgUnitId];

@@ -198,13 +198,10 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         /// </summary>
         private async Task<Role> FindRole(int id)
         {
-            var role =
-                await Context.Roles
+            return await Context.Roles
                     .Include(p => p.Permissions)
                     .Include(p => p.Accounts)
                     .FirstOrDefaultAsync(p => p.ID == id);
-
-            return role;
         }
 
         private void LogPermissionsChanges(Role existingRole, Role newRole)

@@ -236,7 +236,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                         return;
                 }
                 
-                var licenses = settings.Where(p => p.Type == 2 && p.Key == licenseKey).ToArray();
+                var licenses = settings.Where(p => p.Type == (int)SettingType.String && p.Key == licenseKey).ToArray();
                 if (!licenses.Any())
                     return;
 
@@ -246,7 +246,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                 settings.Add(new Setting
                 {
                     Key = Resources.License,
-                    Type = 2,
+                    Type = (int)SettingType.String,
                     Value = license, 
                     IsDlp = clientType == ClientType.Defender,
                     ClientType = (int)clientType, 
@@ -316,9 +316,9 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         {
             Request.EnableBuffering();
             Request.Body.Position = 0;
-            var jsonReader = new StreamReader(Request.Body).ReadToEndAsync().Result;
+            var json = new StreamReader(Request.Body).ReadToEndAsync().Result;
 
-            var storage = JsonConvert.DeserializeObject < Storage>(jsonReader,new JsonSerializerSettings 
+            var storage = JsonConvert.DeserializeObject < Storage>(json,new JsonSerializerSettings 
             { PreserveReferencesHandling = PreserveReferencesHandling.Objects, TypeNameHandling = TypeNameHandling.Auto,ReferenceLoopHandling = ReferenceLoopHandling.Serialize, SerializationBinder = new StorageTypeBinder()});
             Request.Body.Position = 0;
             
@@ -501,12 +501,12 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         {
             Logger.Trace("Updating named group id = {0}", group.Id);
 
-            var newGroup = Context.Groups.SingleOrDefault(p => p.Id == group.Id);
-            if (newGroup == null)
+            var existingGroup = Context.Groups.SingleOrDefault(p => p.Id == group.Id);
+            if (existingGroup == null)
                 return GenerateAResponse(404, "GROUP_NOT_FOUND");
 
 
-            newGroup.Data = group.Data;
+            existingGroup.Data = group.Data;
 
             Context.SaveChanges();
             Logger.Trace("Named group updated successfully");

@@ -224,25 +224,25 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                     flag = false;
             }
 
-            const long PART_LNGTH = 170000000;
+            const long PartLength = 170000000;
 
-            long PROSTO = 0;
+            long partCount = 0;
             using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
-                PROSTO = stream.Length / PART_LNGTH;
-                if ((PROSTO * PART_LNGTH) != stream.Length)
-                    PROSTO++;
+                partCount = stream.Length / PartLength;
+                if ((partCount * PartLength) != stream.Length)
+                    partCount++;
 
                 byte[] content;
-                for (int j = 0; j < PROSTO; j++)
+                for (int j = 0; j < partCount; j++)
                 {
                     var destPath = ConfigurationHelper.GenerateFilePathInAppData(Path.Combine(uc.DestinationDir, $"file_{j}.part"));
 
                     using (var outStream = new FileStream(destPath, FileMode.Create, FileAccess.Write))
                     {
-                        var TMPLNGTH = ((j + 1) * PART_LNGTH > stream.Length) ? (stream.Length - (PROSTO - 1) * PART_LNGTH) : PART_LNGTH;
+                        var partLength = ((j + 1) * PartLength > stream.Length) ? (stream.Length - (partCount - 1) * PartLength) : PartLength;
 
-                        content = new byte[TMPLNGTH];
+                        content = new byte[partLength];
                         stream.Read(content, 0, content.Length);
                         outStream.Write(content, 0, content.Length);
                         outStream.Close();
@@ -253,7 +253,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 
 
 
-            return this.GenerateAResponse("Split file status", PROSTO);
+            return this.GenerateAResponse("Split file status", partCount);
         }
 
         private static bool IsInsideFolder(string baseDir, string path)

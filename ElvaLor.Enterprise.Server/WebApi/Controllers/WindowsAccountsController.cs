@@ -61,14 +61,14 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             {
                 Logger.Trace("Geting local user for computerName = {0}; userSid = {1}", computerName, userSid);
 
-                var usersCatalog = Context.LocalUsers
+                var localUser = Context.LocalUsers
                                         .Include(p => p.Client)
                                             .ThenInclude(p => p.ClientInfo)
                                         .SingleOrDefault(p => p.Client.ClientInfo.FullDNS == computerName && p.UserSID == userSid);
 
-                Logger.Trace("Return user ={0}", usersCatalog?.SamAccountName);
+                Logger.Trace("Return user ={0}", localUser?.SamAccountName);
 
-                return GenerateAResponse(usersCatalog);
+                return GenerateAResponse(localUser);
             }
             catch (Exception ex)
             {
@@ -770,23 +770,23 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                 XDocument doc = XDocument.Parse(Data);
                 if (doc.Root != null)
                 {
-                    foreach (var aveces in doc.Root.Elements())
+                    foreach (var acesElement in doc.Root.Elements())
                     {
-                        if (aveces.Name == "Aces")
+                        if (acesElement.Name == "Aces")
                         {
-                            foreach (var aces in aveces.Elements())
+                            foreach (var aceElement in acesElement.Elements())
                             {
-                                if (aces.Name == "Ace")
+                                if (aceElement.Name == "Ace")
                                 {
-                                    foreach (var weslist in aces.Elements())
+                                    foreach (var scUsersElement in aceElement.Elements())
                                     {
-                                        if (weslist.Name == "ScUsers")
+                                        if (scUsersElement.Name == "ScUsers")
                                         {
-                                            foreach (var scuser in weslist.Elements())
+                                            foreach (var scUserElement in scUsersElement.Elements())
                                             {
-                                                if (scuser.Name == "ScUser" && scuser.Attribute("name") != null)
+                                                if (scUserElement.Name == "ScUser" && scUserElement.Attribute("name") != null)
                                                 {
-                                                    scUsers.Add(scuser.Attribute("name")?.Value);
+                                                    scUsers.Add(scUserElement.Attribute("name")?.Value);
                                                 }
                                             }
                                         }

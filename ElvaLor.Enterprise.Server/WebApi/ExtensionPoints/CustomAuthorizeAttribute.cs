@@ -25,9 +25,9 @@ namespace ElvaLor.Enterprise.Server.WebApi.ExtensionPoints
 
         private readonly RolePermissions[] permissions;
 
-        public CustomAuthorizeAttribute(params RolePermissions[] framework)
+        public CustomAuthorizeAttribute(params RolePermissions[] permissions)
         {
-            permissions = framework ?? new RolePermissions[0];
+            this.permissions = permissions ?? new RolePermissions[0];
         }
 
         public bool IsAuthorized(HttpContext context)
