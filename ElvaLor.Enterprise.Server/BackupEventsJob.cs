@@ -52,9 +52,9 @@ namespace ElvaLor.Enterprise.Server
                 return;
             }
 
-            var id1 = items.Max(p => p.ID);
-            var id2 = items.Min(p => p.ID);
-            string fpath = now.ToString("dd-MM-yy") + "_SecurityEvents" + id2 + "-" + id1 + ".xml";
+            var maxId = items.Max(p => p.ID);
+            var minId = items.Min(p => p.ID);
+            string fpath = now.ToString("dd-MM-yy") + "_SecurityEvents" + minId + "-" + maxId + ".xml";
 
             fpath = Path.Combine(policy.BackupPath, fpath);
 
@@ -64,7 +64,7 @@ namespace ElvaLor.Enterprise.Server
 
             lock (Framework.Server.Configuration.LockObj)
             {
-                policy.LastEventID = id1;
+                policy.LastEventID = maxId;
                 policy.LastBackupTime = System.DateTime.Now;
                 Framework.Server.Configuration.Current.Save();
             }
@@ -110,9 +110,9 @@ namespace ElvaLor.Enterprise.Server
                 return;
             }
 
-            var id1 = items.Max(p => p.ID);
-            var id2 = items.Min(p => p.ID);
-            string fpath = now.ToString("dd-MM-yy") + "_Events" + id2 + "-" + id1 + ".xml";
+            var maxId = items.Max(p => p.ID);
+            var minId = items.Min(p => p.ID);
+            string fpath = now.ToString("dd-MM-yy") + "_Events" + minId + "-" + maxId + ".xml";
 
             fpath = Path.Combine(policy.BackupPath, fpath);
 
@@ -122,7 +122,7 @@ namespace ElvaLor.Enterprise.Server
 
             lock (Framework.Server.Configuration.LockObj)
             {
-                policy.LastEventID = id1;
+                policy.LastEventID = maxId;
                 policy.LastBackupTime = System.DateTime.Now;
                 Framework.Server.Configuration.Current.Save();
             }

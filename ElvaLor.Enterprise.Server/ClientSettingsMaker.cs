@@ -75,8 +75,8 @@ namespace ElvaLor.Enterprise.Server
 
             // First() throws when storage lists no server address. This setting holds the raw
             // first address, not a URL built by ServerUriBuilder.
-            var apiUrlOfFirstServer = serversIps.First();
-            clientConfigration.AddSetting("Enterprise.Server.Target", 2, 1, apiUrlOfFirstServer);
+            var firstServerIp = serversIps.First();
+            clientConfigration.AddSetting("Enterprise.Server.Target", 2, 1, firstServerIp);
 
             var passwordForDefaultClientCertificate = Framework.Server.Configuration.Current.ClientCertificate.Password;
             clientConfigration.AddSetting(
@@ -85,16 +85,16 @@ namespace ElvaLor.Enterprise.Server
             );
             clientConfigration.AddSetting("Enterprise.Client.Cert.Passwd", 2, 1, passwordForDefaultClientCertificate);
 
-            var serverCertificate = CertificatesManager.GetCaAsPemString(CertificatesManager.GetServerCertificate().IsIssuedBy(CertificatesManager.GetCaCertificate(true)));
+            var caCertificatePem = CertificatesManager.GetCaAsPemString(CertificatesManager.GetServerCertificate().IsIssuedBy(CertificatesManager.GetCaCertificate(true)));
             // A null or empty CA PEM is only logged. The file is still written, without
             // Enterprise.Server.Cert.
-            if (String.IsNullOrEmpty(serverCertificate))
+            if (String.IsNullOrEmpty(caCertificatePem))
             {
                 Logger.Error("Failed to add CA to client settings file");
             }
             else
             {
-                clientConfigration.AddSetting("Enterprise.Server.Cert", 2, 1, serverCertificate);
+                clientConfigration.AddSetting("Enterprise.Server.Cert", 2, 1, caCertificatePem);
             }
 
 

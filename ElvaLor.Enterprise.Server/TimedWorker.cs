@@ -212,11 +212,11 @@ namespace ElvaLor.Enterprise.Server
 					else
 					{
 						// if token found, detect first start interval 
-						double trli = ((DateTime.Now) - worker.LastRun).TotalSeconds;
+						double secondsSinceLastRun = ((DateTime.Now) - worker.LastRun).TotalSeconds;
 
 						// Example with workPeriod 86400: last run 3600 s ago gives a first delay
 						// of 82800, and 90000 s ago gives 0.
-						if (trli >= workPeriod)
+						if (secondsSinceLastRun >= workPeriod)
 						{
 							// if last run found elapsed more then worker period, start now (0)
 							firstInterval = 0;

@@ -30,8 +30,6 @@ namespace ElvaLor.Enterprise.Server
 	using Newtonsoft.Json;
 	using NLog;
 
-	using HostingSettings = Microsoft.AspNetCore.Server.Kestrel.Core.KestrelServerOptions;
-
 	using FW = Framework;
 	using Server = ElvaLor.Enterprise.Framework.Server;
 	using System.Runtime.Versioning;

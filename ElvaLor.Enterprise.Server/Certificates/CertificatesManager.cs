@@ -196,14 +196,14 @@ namespace ElvaLor.Enterprise.Server.Certificates
 		private static bool ReGenerateServerCertificateIfExpire()
 		{
 			Logger.Trace("Is Server's certificate expire");
-			bool isExpire = GetServerCertificate()
+			bool isAlmostExpired = GetServerCertificate()
 				.IsAlmostExpired();
-			if (isExpire)
+			if (isAlmostExpired)
 			{
 				GenerateServerCertificate();
 			}
 
-			return isExpire;
+			return isAlmostExpired;
 		}
 
 		/// <summary>
@@ -232,13 +232,13 @@ namespace ElvaLor.Enterprise.Server.Certificates
 		private static bool ReGenerateServerCertificateIfServerChanged()
 		{
 			Logger.Trace("Is Server changed");
-			bool isNotServerChanged = !GetServerCertificate().IsCurrentServer();
-			if (isNotServerChanged)
+			bool isServerChanged = !GetServerCertificate().IsCurrentServer();
+			if (isServerChanged)
 			{
 				GenerateServerCertificate();
 			}
 
-			return isNotServerChanged;
+			return isServerChanged;
 		}
 
 		private static bool ReGenerateDefaultClientCertificateIfAbsent()
@@ -258,16 +258,16 @@ namespace ElvaLor.Enterprise.Server.Certificates
 		private static bool ReGenerateDefaultClientCertificateIfExpire()
 		{
 			Logger.Trace("Is Client's certificate expire");
-			bool isExpire = GetDefaultClientCertificate()
+			bool isAlmostExpired = GetDefaultClientCertificate()
 				.IsAlmostExpired();
-			if (isExpire)
+			if (isAlmostExpired)
 			{
 				Logger.Info("Default Client certificate expire. Regenerating...");
 				GenerateDefaultClientCertificate();
 				Logger.Info("Default Client certificate regenerated!");
 			}
 
-			return isExpire;
+			return isAlmostExpired;
 		}
 
 		private static bool ReGenerateDefaultClientCertificateIfCaChanged()

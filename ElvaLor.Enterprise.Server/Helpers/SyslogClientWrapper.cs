@@ -25,7 +25,7 @@ namespace ElvaLor.Enterprise.Server.Helpers
         /// the syslog MSGID.
         /// </summary>
         private const string MsgIdPropertyName = "MsgID";
-        private readonly Serilog.Core.Logger log1;
+        private readonly Serilog.Core.Logger syslogLogger;
 
         public SyslogClientWrapper(string host, int port, SyslogProtocolType protocol)
         { 
@@ -54,13 +54,13 @@ namespace ElvaLor.Enterprise.Server.Helpers
 
             try
             {
-                var logger = new LoggerConfiguration();
+                var loggerConfiguration = new LoggerConfiguration();
 
                 if (protocol == SyslogProtocolType.TCP)
                 {
                     // Octet-counting framing and TLS 1.2 apply only to TCP. The minimum level
                     // Verbose lets every event through to the mapping.
-                    logger.WriteTo.TcpSyslog(host, port,
+                    loggerConfiguration.WriteTo.TcpSyslog(host, port,
                         "SoftControl",
                         FramingType.OCTET_COUNTING,
                         SyslogFormat.RFC5424,
@@ -80,7 +80,7 @@ namespace ElvaLor.Enterprise.Server.Helpers
                 {
                     // UDP takes no framing or TLS arguments, so each event goes out as one RFC
                     // 5424 datagram.
-                    logger.WriteTo.UdpSyslog(host, port,
+                    loggerConfiguration.WriteTo.UdpSyslog(host, port,
                         "SoftControl",
                         SyslogFormat.RFC5424,
                         Facility.Local0,
@@ -93,9 +93,9 @@ namespace ElvaLor.Enterprise.Server.Helpers
                         null);
                 }
                 
-                // If configuration throws, log1 stays null. Every SendEvent overload checks for
+                // If configuration throws, syslogLogger stays null. Every SendEvent overload checks for
                 // that and logs a local error instead of sending.
-                log1 = logger.CreateLogger();
+                syslogLogger = loggerConfiguration.CreateLogger();
             }
             catch (Exception ex)
             {
@@ -139,7 +139,7 @@ namespace ElvaLor.Enterprise.Server.Helpers
 
         public void SendEvent(Event evt)
         {
-            if (log1 == null)
+            if (syslogLogger == null)
             {
                 Logger.Error("Error sending syslog events. sender == null");
                 return;
@@ -148,7 +148,7 @@ namespace ElvaLor.Enterprise.Server.Helpers
             // caller.
             try
             {
-                log1.Write(CreateSyslogMessage(evt));
+                syslogLogger.Write(CreateSyslogMessage(evt));
             }
             catch (Exception ex)
             {
@@ -158,14 +158,14 @@ namespace ElvaLor.Enterprise.Server.Helpers
         
         public void SendEvent(SecurityEvent evt)
         {
-            if (log1 == null)
+            if (syslogLogger == null)
             {
                 Logger.Error("Error sending syslog secevents. sender == null");
                 return;
             }
             try 
             {
-                log1.Write(CreateSyslogMessage(evt));
+                syslogLogger.Write(CreateSyslogMessage(evt));
             }
             catch (Exception ex)
             {
@@ -175,14 +175,14 @@ namespace ElvaLor.Enterprise.Server.Helpers
         
         public void SendEvent(EventLog evt)
         {
-            if (log1 == null)
+            if (syslogLogger == null)
             {
                 Logger.Error("Error sending syslog winevents. sender == null");
                 return;
             }
             try 
             { 
-                log1.Write(CreateSyslogMessage(evt));
+                syslogLogger.Write(CreateSyslogMessage(evt));
             }
             catch (Exception ex)
             {
@@ -196,7 +196,7 @@ namespace ElvaLor.Enterprise.Server.Helpers
         /// </summary>
         void IDisposable.Dispose()
         {
-            log1?.Dispose();
+            syslogLogger?.Dispose();
         }
     }
 }

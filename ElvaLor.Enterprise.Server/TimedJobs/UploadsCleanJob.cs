@@ -26,7 +26,7 @@ namespace ElvaLor.Enterprise.Server.TimedJobs
                         // removed.
                         var lastRelatedUploadId = logEntities.Uploads
                                     .Where(upl => upl.IsRelated == true && upl.UserGUID == client.GUID &&
-                                        (int)upl.Type == (int)uplType)
+                                        upl.Type == uplType)
                                         .OrderByDescending(upl => upl.ID).Select(upl => upl.ID)
                                         .FirstOrDefault();
                         // FirstOrDefault gives 0 when the client has no related upload of this
@@ -36,7 +36,7 @@ namespace ElvaLor.Enterprise.Server.TimedJobs
                             foreach (var upl in logEntities.Uploads
                                 .Where(upl => upl.ID < lastRelatedUploadId &&
                                     upl.IsRelated == false && upl.UserGUID == client.GUID &&
-                                    (int)upl.Type == (int)uplType))
+                                    upl.Type == uplType))
                             {
                                 logEntities.Uploads.Remove(upl);
                             }

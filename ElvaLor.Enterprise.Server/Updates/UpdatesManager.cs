@@ -102,14 +102,12 @@ namespace ElvaLor.Enterprise.Server.Updates
         }
         public async Task<bool> CheckComponentUpdates(UpdateComponentName name)
         {
-            bool result = await ReTranslateComponent(name, UpdateUtilAction.Retranslate, UpdateUtilFlags.Check);
-            return result;
+            return await ReTranslateComponent(name, UpdateUtilAction.Retranslate, UpdateUtilFlags.Check);
         }
 
         public async Task<bool> DownloadComponentUpdates(UpdateComponentName name)
         {
-            bool result = await ReTranslateComponent(name, UpdateUtilAction.Retranslate, UpdateUtilFlags.Dump);
-            return result;
+            return await ReTranslateComponent(name, UpdateUtilAction.Retranslate, UpdateUtilFlags.Dump);
         }
 
         public bool InstallSC()
@@ -169,7 +167,7 @@ namespace ElvaLor.Enterprise.Server.Updates
             try
             {
                 Logger.Trace("Begin wait for semaphore");
-                if (!await utilUseSemaphore.WaitAsync(waitIfBusy ? -1 : 10))
+                if (!await utilUseSemaphore.WaitAsync(waitIfBusy ? Timeout.Infinite : 10))
                 {
                     Logger.Info("Update util busy");
                     return false;
@@ -198,10 +196,9 @@ namespace ElvaLor.Enterprise.Server.Updates
         private async Task<UtilUpdateResult> RunUpdate(UpdateComponent component, UpdateUtilAction action, UpdateUtilFlags flags)
         {
             var proxy = component.Proxy.Enabled == TrueFalseFlag.True ? component.Proxy : new ProxyConf();
-            var result = await _util.Run(component, action, flags | UpdateUtilFlags.Dump,
+            return await _util.Run(component, action, flags | UpdateUtilFlags.Dump,
                 proxy.Url, proxy.Port, proxy.Username,
                 proxy.Password);
-            return result;
         }
 
         private async Task<UpdatesInfo> SaveUpdateInfo(UtilUpdateResult result, UpdateComponentName name)
@@ -296,9 +293,8 @@ namespace ElvaLor.Enterprise.Server.Updates
         /// <returns>данные о последних обновлениях компонента</returns>
         private async Task<UpdatesInfo> GetDbComponentLastInfo(UpdateComponentName name, LogEntities context)
         {
-            var updatesInfo = (await context.UpdatesHistory.ToListAsync().ConfigureAwait(false)).LastOrDefault(p => p.ComponentName == name) ??
+            return (await context.UpdatesHistory.ToListAsync().ConfigureAwait(false)).LastOrDefault(p => p.ComponentName == name) ??
                               new UpdatesInfo { ComponentName = name, CurrentVersion = _compVersion.GetActualVersion(name), LastUpdate = null, LastUpdateCheck = null, NewVersion = "", Status = ComponentUpdateStatus.Unknown, Message = "", UpdatesSize = null };
-            return updatesInfo;
         }
 
         /// <summary>

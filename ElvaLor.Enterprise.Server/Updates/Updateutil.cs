@@ -36,8 +36,8 @@ namespace ElvaLor.Enterprise.Server.Updates
                 url = component.AdditionalUrls.Aggregate(url, (current, u) => $"{current};{u}{(u.LastOrDefault() != '/' ? "/" : "")}");
 
                 string strAction = string.Empty;
-                string backup = string.Empty;
-                string noDump = string.Empty;
+                string check = string.Empty;
+                string dump = string.Empty;
 
 
                 if (action == UpdateUtilAction.Update)
@@ -52,16 +52,16 @@ namespace ElvaLor.Enterprise.Server.Updates
 
                 if ((flags & UpdateUtilFlags.Check) == UpdateUtilFlags.Check)
                 {
-                    backup = "/check";
+                    check = "/check";
                 }
 
                 if ((flags & UpdateUtilFlags.Dump) == 0)
                 {
-                    noDump = "/dump";
+                    dump = "/dump";
                 }
 
                 StringBuilder arguments = new StringBuilder();
-                arguments.AppendFormat("/component {0} /action {1} /destination {2} /urls {3}  {4} {5}", component.Name, strAction, outDir, url, noDump, backup);
+                arguments.AppendFormat("/component {0} /action {1} /destination {2} /urls {3}  {4} {5}", component.Name, strAction, outDir, url, dump, check);
 
                 var secureArgs = arguments.ToString();
 
@@ -109,9 +109,7 @@ namespace ElvaLor.Enterprise.Server.Updates
                 task.Start();
                 await task;
                 Logger.Info("Update util finished. Read results...");
-                var result = await ReadUpdatesResult();
-
-                return result;
+                return await ReadUpdatesResult();
             }
             catch (Exception ex)
             {
@@ -148,9 +146,7 @@ namespace ElvaLor.Enterprise.Server.Updates
 
             string jsonResult = lastString.Substring(lastString.IndexOf('{'));
 
-            UtilUpdateResult result = await Task.Factory.StartNew(() => JsonConvert.DeserializeObject<UtilUpdateResult>(jsonResult));
-
-            return result;
+            return await Task.Factory.StartNew(() => JsonConvert.DeserializeObject<UtilUpdateResult>(jsonResult));
         }
     }
 }

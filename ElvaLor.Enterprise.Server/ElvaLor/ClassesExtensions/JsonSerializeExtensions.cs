@@ -22,8 +22,7 @@ namespace ElvaLor.ClassesExtensions
             }
             var serializer = JsonSerializer.Create(jsonSerializerSettings);
             serializer.Serialize(new StringWriter(sb), obj);
-            string objAsStr = sb.ToString();
-            return objAsStr;
+            return sb.ToString();
         }
 
         /// <summary>
