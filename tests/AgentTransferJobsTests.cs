@@ -22,6 +22,7 @@ using ElvaLor.Enterprise.Server;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using WebSocketListener = ElvaLor.Enterprise.Server.WcfWebSocket.WcfWebSocket;
+using ClientMessageType = ElvaLor.Enterprise.Server.WcfWebSocket.ClientMessageType;
 
 namespace ElvaLor.Enterprise.Tests
 {
@@ -85,7 +86,7 @@ namespace ElvaLor.Enterprise.Tests
                 db.SaveChanges();
                 (otherTaskId, eventId) = (task.ID, evt.ID);
             }
-            // J22: the console takes a saved image of the agent; the agent fetches its ProfileInfoTask, then uploads.
+            // The console takes a saved image of the agent; the agent fetches its ProfileInfoTask, then uploads.
             var session = await server.Login();
             await Succeeds(server.Send(session, HttpMethod.Post, "api/savedImages/new", $"{{\"TargetClientID\":{agent.ID},\"Image\":{{\"Name\":\"{imageName}\",\"Comment\":\"\"}}}}"));
             using var http = DatabaseFixture.Agent(agent.GUID);
@@ -284,15 +285,15 @@ namespace ElvaLor.Enterprise.Tests
         {
             var agent = Guid.NewGuid();
             var uri = new Uri($"ws://127.0.0.1:{Configuration.Current.Host.Port + 1}/");
-            Task Send(ClientWebSocket socket, byte type, byte[] payload) =>
-                socket.SendAsync(new byte[] { type }.Concat(payload).ToArray(), WebSocketMessageType.Binary, true, CancellationToken.None);
+            Task Send(ClientWebSocket socket, ClientMessageType type, byte[] payload) =>
+                socket.SendAsync(new byte[] { (byte)type }.Concat(payload).ToArray(), WebSocketMessageType.Binary, true, CancellationToken.None);
 
             // Harmless mistake: a buffer before the Guid is ignored.
             using (var early = new ClientWebSocket())
             {
                 await early.ConnectAsync(uri, CancellationToken.None);
-                await Send(early, 2, Encoding.UTF8.GetBytes("early"));
-                await Send(early, 1, Encoding.UTF8.GetBytes(agent.ToString()));
+                await Send(early, ClientMessageType.SetBuffer, Encoding.UTF8.GetBytes("early"));
+                await Send(early, ClientMessageType.SendGuid, Encoding.UTF8.GetBytes(agent.ToString()));
                 Assert.Equal(new byte[0], await WaitFor(() => KeptBuffer(agent), b => b != null));
                 await early.CloseAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None);
                 Assert.Null(await WaitFor(() => KeptBuffer(agent), b => b == null));
@@ -300,11 +301,11 @@ namespace ElvaLor.Enterprise.Tests
 
             using var socket = new ClientWebSocket();
             await socket.ConnectAsync(uri, CancellationToken.None);
-            await Send(socket, 1, agent.ToByteArray());
-            await Send(socket, 2, Encoding.UTF8.GetBytes("abc"));
-            await Send(socket, 3, Encoding.UTF8.GetBytes("def"));
+            await Send(socket, ClientMessageType.SendGuid, agent.ToByteArray());
+            await Send(socket, ClientMessageType.SetBuffer, Encoding.UTF8.GetBytes("abc"));
+            await Send(socket, ClientMessageType.AppendBuffer, Encoding.UTF8.GetBytes("def"));
             Assert.Equal("abcdef", Encoding.UTF8.GetString(await WaitFor(() => KeptBuffer(agent), b => b?.Length == 6)));
-            await Send(socket, 2, Encoding.UTF8.GetBytes("xy"));
+            await Send(socket, ClientMessageType.SetBuffer, Encoding.UTF8.GetBytes("xy"));
             Assert.Equal("xy", Encoding.UTF8.GetString(await WaitFor(() => KeptBuffer(agent), b => b?.Length == 2)));
 
             await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None);

@@ -18,8 +18,8 @@ using EntitiesResources = ElvaLor.Enterprise.Entities.Properties.Resources;
 namespace ElvaLor.Enterprise.Tests
 {
     /// <summary>
-    /// The console operator's account jobs over HTTP: log-in and sessions (J01), managing accounts
-    /// (J02), changing one's own password and token (J03), reading one's profile (J04).
+    /// The console operator's account jobs over HTTP: log-in and sessions, managing accounts,
+    /// changing one's own password and token, reading one's profile.
     /// </summary>
     [Collection(DatabaseCollection.Name)]
     public class ConsoleAccountJobsTests
@@ -86,7 +86,7 @@ namespace ElvaLor.Enterprise.Tests
         }
 
         [Fact]
-        public async Task J01_LoginKeepsOneSessionPerAccountRefusesAndLocksBadCredentialsAndIdleSessionsEnd()
+        public async Task LoginKeepsOneSessionPerAccountRefusesAndLocksBadCredentialsAndIdleSessionsEnd()
         {
             var answer = await LogIn(DatabaseFixture.AdminName, DatabaseFixture.AdminHash);
             Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
@@ -116,7 +116,7 @@ namespace ElvaLor.Enterprise.Tests
 
             Refused(await LogIn(Unique("nobody"), "h"), HttpStatusCode.Unauthorized, "INCORRECT_LOGIN_OR_PASSWORD");
 
-            string name = NewObserver("j01", out string hash);
+            string name = NewObserver("login", out string hash);
             var saved = Configuration.Current.AccountPolicy;
             try
             {
@@ -128,7 +128,7 @@ namespace ElvaLor.Enterprise.Tests
                 Refused(await LogIn(name, hash), HttpStatusCode.Unauthorized, "ACCOUNT_LOCKED");
 
                 // Two-factor: the first token sent is bound to the account and asked for afterwards.
-                string other = NewObserver("j01", out string otherHash);
+                string other = NewObserver("login", out string otherHash);
                 Configuration.Current.AccountPolicy = new Configuration.AccountPolicies { TwoFactorAuth = true };
                 Refused(await LogIn(other, otherHash), HttpStatusCode.Unauthorized, "NO_TOKEN");
                 Assert.Equal(HttpStatusCode.OK, (await LogIn(other, otherHash + ":" + Unique("token"))).StatusCode);
@@ -171,14 +171,14 @@ namespace ElvaLor.Enterprise.Tests
                 new JsonSerializerSettings { PreserveReferencesHandling = PreserveReferencesHandling.Objects, TypeNameHandling = TypeNameHandling.Objects });
 
         [Fact]
-        public async Task J02_AccountsAreListedCreatedUpdatedMovedAndRemovedWithinTheGuards()
+        public async Task AccountsAreListedCreatedUpdatedMovedAndRemovedWithinTheGuards()
         {
             var session = await server.Login();
-            string name = Unique("j02"), observer = EntitiesResources.ObserverRoleName;
+            string name = Unique("account"), observer = EntitiesResources.ObserverRoleName;
             string body = $"{{\"Name\":\"{name}\",\"PasswordHash\":\"h2\",\"Roles\":[{{\"Name\":\"{observer}\"}}]}}";
             Assert.Equal(HttpStatusCode.OK, (await server.Send(session, HttpMethod.Post, "api/accounts", body)).StatusCode);
             Refused(await server.Send(session, HttpMethod.Post, "api/accounts", body), HttpStatusCode.Found, "ACCOUNT_ALREADY_EXIST");
-            Assert.Equal(HttpStatusCode.NotFound, (await server.Send(session, HttpMethod.Post, "api/accounts", body.Replace(name, Unique("j02")).Replace(observer, "nope"))).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, (await server.Send(session, HttpMethod.Post, "api/accounts", body.Replace(name, Unique("account")).Replace(observer, "nope"))).StatusCode);
 
             var created = (await Listed(session)).Single(a => a.Name == name);
             Assert.Equal(observer, created.Roles.Single().Name);
@@ -254,9 +254,9 @@ namespace ElvaLor.Enterprise.Tests
             new JObject { ["AccountName"] = name, ["OldPasswordHash"] = oldHash, ["NewPasswordHash"] = newHash, ["NewEncWinPassword"] = winPassword }.ToString();
 
         [Fact]
-        public async Task J03_OwnPasswordWindowsPasswordAndTokenChangeByThePolicy()
+        public async Task OwnPasswordWindowsPasswordAndTokenChangeByThePolicy()
         {
-            string name = NewObserver("j03", out string p1);
+            string name = NewObserver("password", out string p1);
             string p2 = Hash("2" + name), p3 = Hash("3" + name), p4 = Hash("4" + name);
             Refused(await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, "wrong", p2)), HttpStatusCode.Unauthorized, "AuthorizationFailed");
             Refused(await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(Unique("nobody"), p1, p2)), HttpStatusCode.NotFound, "ACCOUNT_NOT_FOUND");
@@ -273,12 +273,12 @@ namespace ElvaLor.Enterprise.Tests
                 Assert.Equal(HttpStatusCode.OK, (await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, p1, p2))).StatusCode);
                 Refused(await LogIn(name, p1), HttpStatusCode.Unauthorized, "INCORRECT_LOGIN_OR_PASSWORD");
                 await server.Login(name, p2);
-                Refused(await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, p2, p2)), (HttpStatusCode)409, "3");
+                Refused(await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, p2, p2)), HttpStatusCode.Conflict, "3");
                 // A password used again after leaving the window is judged by its newest use.
                 policy.ForbidOldPasswordCount = 1;
                 foreach (var (from, to) in new[] { (p2, p1), (p1, p2), (p2, p1) })
                     Assert.Equal(HttpStatusCode.OK, (await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, from, to))).StatusCode);
-                Refused(await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, p1, p1)), (HttpStatusCode)409, "1");
+                Refused(await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, p1, p1)), HttpStatusCode.Conflict, "1");
                 Assert.Equal(HttpStatusCode.OK, (await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, p1, p2))).StatusCode);
 
                 Assert.Equal(HttpStatusCode.OK, (await server.Send(null, HttpMethod.Put, "api/accounts/passwordwin", PasswordChange(name, p2, p3, "encrypted"))).StatusCode);
@@ -287,7 +287,7 @@ namespace ElvaLor.Enterprise.Tests
 
                 policy.MinPasswordPeriodDays = 1;
                 Assert.Equal(HttpStatusCode.OK, (await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, p3, p4))).StatusCode);
-                Assert.Equal((HttpStatusCode)412, (await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, p4, p1))).StatusCode);
+                Assert.Equal(HttpStatusCode.PreconditionFailed, (await server.Send(null, HttpMethod.Put, "api/accounts/password", PasswordChange(name, p4, p1))).StatusCode);
 
                 // The token is changed only by the account's own session, and only if the policy lets users do it.
                 string token = new JObject { ["AccountName"] = name, ["OldPasswordHash"] = p4, ["TokenHash"] = Unique("token"), ["TokenName"] = "key" }.ToString();
@@ -306,9 +306,9 @@ namespace ElvaLor.Enterprise.Tests
         }
 
         [Fact]
-        public async Task J04_UserInfoChecksCredentialsWithoutASession()
+        public async Task UserInfoChecksCredentialsWithoutASession()
         {
-            string name = NewObserver("j04", out string hash);
+            string name = NewObserver("userinfo", out string hash);
             var answer = await server.Console.GetAsync($"api/accounts/userinfo/{name}/{hash}/none");
             Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
             var account = JToken.Parse(await answer.Content.ReadAsStringAsync());

@@ -15,8 +15,8 @@ using EntitiesResources = ElvaLor.Enterprise.Entities.Properties.Resources;
 namespace ElvaLor.Enterprise.Tests
 {
     /// <summary>
-    /// The console operator's org unit jobs over HTTP: units (J09), contiguous groups (J10) and
-    /// unlock codes (J11).
+    /// The console operator's org unit jobs over HTTP: units, contiguous groups and
+    /// unlock codes.
     /// </summary>
     [Collection(DatabaseCollection.Name)]
     public class OrgUnitJobsTests
@@ -98,14 +98,14 @@ namespace ElvaLor.Enterprise.Tests
 
             // harmless mistakes on create
             var duplicate = await server.Send(session, HttpMethod.Post, "api/orgunit", $"{{\"Name\":\"{a}\",\"Storage\":{{\"Id\":{storageId}}}}}");
-            Assert.Equal((HttpStatusCode)304, duplicate.StatusCode);
+            Assert.Equal(HttpStatusCode.NotModified, duplicate.StatusCode);
             Assert.Equal("ORGUNIT_ALREADY_EXIST", duplicate.ReasonPhrase);
             var noStorage = await server.Send(session, HttpMethod.Post, "api/orgunit", $"{{\"Name\":\"{Unique("ou-c")}\",\"Storage\":{{\"Id\":999999}}}}");
             Assert.Equal(HttpStatusCode.NotFound, noStorage.StatusCode);
             Assert.Equal("STORAGE_NOT_FOUND", noStorage.ReasonPhrase);
 
             // rename A and give it other settings
-            int otherStorageId = await NewStorage(session, ("HeartbeatPeriod", 0, "30"));
+            int otherStorageId = await NewStorage(session, ("HeartbeatPeriod", (int)SettingType.Int32, "30"));
             string renamed = Unique("ou-a2");
             var put = await server.Send(session, HttpMethod.Put, "api/orgunit", $"{{\"ID\":{aId},\"Name\":\"{renamed}\",\"Storage\":{{\"Id\":{otherStorageId}}}}}");
             Assert.Equal(HttpStatusCode.OK, put.StatusCode);
@@ -227,7 +227,7 @@ namespace ElvaLor.Enterprise.Tests
             string key = new NewTOTPGenerator().GenerateTOTPKey();
             string name = Unique("ou-totp");
             int unitId = await NewUnit(session, name, await NewStorage(session,
-                (EntitiesResources.TOTPKey, 2, key), (EntitiesResources.TOTPEnable, 0, "1")));
+                (EntitiesResources.TOTPKey, (int)SettingType.String, key), (EntitiesResources.TOTPEnable, (int)SettingType.Int32, "1")));
 
             var first = await Json(session, $"api/orgunit/{unitId}/unlockCode/3600");
             var second = await Json(session, $"api/orgunit/{unitId}/unlockCode/3600");
@@ -246,7 +246,7 @@ namespace ElvaLor.Enterprise.Tests
                 Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
                 Assert.Equal("ORGUNIT_NOT_FOUND", unknown.ReasonPhrase);
             }
-            int keyless = await NewUnit(session, Unique("ou-nokey"), await NewStorage(session, (EntitiesResources.TOTPEnable, 0, "1")));
+            int keyless = await NewUnit(session, Unique("ou-nokey"), await NewStorage(session, (EntitiesResources.TOTPEnable, (int)SettingType.Int32, "1")));
             foreach (var uri in new[] { $"api/orgunit/{keyless}/unlockCode/30", $"api/orgunit/totp?id={keyless}&timeInterval=30" })
                 Assert.Equal("WRONG_KEY", (await server.Send(session, HttpMethod.Get, uri)).ReasonPhrase);
         }
