@@ -1,4 +1,3 @@
-using System;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Controllers;
@@ -7,7 +6,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Serialization;
 using ElvaLor.Enterprise.Server.Handlers;
 using ElvaLor.Enterprise.Server.SecurityEventsLog;
 using ElvaLor.Enterprise.Server.Updates;
@@ -57,21 +55,6 @@ namespace ElvaLor.Enterprise.Server
             {
                 endpoints.MapControllers();
             });
-        }
-
-        /// <summary>
-        /// A $type named in a request body is honoured only for the types of this program's own
-        /// assemblies.
-        /// </summary>
-        private class ProgramTypesBinder : DefaultSerializationBinder
-        {
-            public override Type BindToType(string assemblyName, string typeName)
-            {
-                var type = base.BindToType(assemblyName, typeName);
-                if (!type.Assembly.GetName().Name.StartsWith("ElvaLor.Enterprise."))
-                    throw new JsonSerializationException($"Type {typeName} is not allowed.");
-                return type;
-            }
         }
     }
 }

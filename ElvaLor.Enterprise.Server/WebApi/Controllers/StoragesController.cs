@@ -12,7 +12,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using ElvaLor.Enterprise.Server.Certificates;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Serialization;
 using System.Xml;
 using ElvaLor.Enterprise.Framework.Server;
 // ReSharper disable PossibleLossOfFraction
@@ -319,7 +318,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
             var json = new StreamReader(Request.Body).ReadToEndAsync().Result;
 
             var storage = JsonConvert.DeserializeObject < Storage>(json,new JsonSerializerSettings 
-            { PreserveReferencesHandling = PreserveReferencesHandling.Objects, TypeNameHandling = TypeNameHandling.Auto,ReferenceLoopHandling = ReferenceLoopHandling.Serialize, SerializationBinder = new StorageTypeBinder()});
+            { PreserveReferencesHandling = PreserveReferencesHandling.Objects, TypeNameHandling = TypeNameHandling.Auto,ReferenceLoopHandling = ReferenceLoopHandling.Serialize, SerializationBinder = new ProgramTypesBinder()});
             Request.Body.Position = 0;
             
             if (Context.ActualStorages.Any(p => p.Name == storage.Name))
@@ -540,17 +539,6 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
         public class StorageString
         {
             public string Storage;
-        }
-
-        private class StorageTypeBinder : DefaultSerializationBinder
-        {
-            public override Type BindToType(string assemblyName, string typeName)
-            {
-                var type = base.BindToType(assemblyName, typeName);
-                if (type.Assembly != typeof(Storage).Assembly)
-                    throw new JsonSerializationException($"Type {typeName} is not allowed.");
-                return type;
-            }
         }
     }
 }
