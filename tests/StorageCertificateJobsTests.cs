@@ -93,6 +93,9 @@ namespace ElvaLor.Enterprise.Tests
             Assert.False((bool)(await Json(await server.Send(session, HttpMethod.Get, $"api/storage/extended/{id}")))["IsUsed"]);
             AssertStatus(await server.Send(session, HttpMethod.Get, "api/storage/999999"), HttpStatusCode.NotFound, "STORAGE_NOT_FOUND");
             AssertStatus(await server.Send(session, HttpMethod.Delete, "api/storage/999999"), HttpStatusCode.NotFound, "STORAGE_NOT_FOUND");
+            // the default storage, which units fall back to, is not deleted
+            AssertStatus(await server.Send(session, HttpMethod.Delete, $"api/storage/{defaultId}"), HttpStatusCode.BadRequest, "FORBIDDEN_ACTION");
+            Assert.Equal(defaultId, (int)await Json(await server.Send(session, HttpMethod.Get, "api/storage/defaultid")));
             Assert.True(await SecurityEventLogged(e => e.Action == SecurityEventAction.SettingsDeleted && e.SettingsName == name));
         }
 

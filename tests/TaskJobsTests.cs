@@ -89,6 +89,13 @@ namespace ElvaLor.Enterprise.Tests
             Assert.Equal(CancelTaskStatus.TaskCanceled, await Cancel(id));
             Assert.Empty(await Fetch(agent));
             Assert.Equal(CancelTaskStatus.TaskNotFound, await Cancel(int.MaxValue));
+
+            // a task one agent has already taken is refused as a whole: the other agent still gets it
+            var (waiting, taking) = (DatabaseFixture.AddAgent(), DatabaseFixture.AddAgent());
+            int taken = await CreateScanTask(session, waiting, taking);
+            Assert.Single(await Fetch(taking));
+            Assert.Equal(CancelTaskStatus.TaskInProcess, await Cancel(taken));
+            Assert.Single(await Fetch(waiting));
         }
     }
 }

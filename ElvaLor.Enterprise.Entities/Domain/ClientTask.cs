@@ -84,21 +84,20 @@ namespace ElvaLor.Enterprise.Entities.Domain
 
         /// <summary>
         /// Cancels only a task that is still Pending as a whole. A running subtask aborts with
-        /// TaskInProcess, but Pending subtasks seen before it in the loop have already been set to
-        /// Canceled and stay that way. Starting, Canceling and other states fall to
-        /// TaskWrongStatus.
+        /// TaskInProcess before any subtask is changed. Starting, Canceling and other states fall
+        /// to TaskWrongStatus.
         /// </summary>
         public CancelTaskStatus Cancel()
         {
             switch (Status)
             {
                 case Entities.Domain.Tasks.ClientInfoTaskStatus.Pending:
+                    if (ClientTasks.Any(t => t.IsRunning()))
+                    {
+                        return CancelTaskStatus.TaskInProcess;
+                    }
                     foreach (var t in ClientTasks)
                     {
-                        if (t.IsRunning())
-                        {
-                            return CancelTaskStatus.TaskInProcess;
-                        }
                         // Subtasks that are already finished keep their status; only Pending ones
                         // become Canceled.
                         if (t.Status == Entities.Domain.Tasks.ClientInfoTaskStatus.Pending)

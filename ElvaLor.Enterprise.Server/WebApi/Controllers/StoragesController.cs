@@ -355,6 +355,8 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 
             if (storageNew == null)
                 return GenerateAResponse(404, "STORAGE_NOT_FOUND");
+            if (storageNew.Id == defaultStorage?.Id)
+                return GenerateAResponse(400, "FORBIDDEN_ACTION");
             if (storageNew.IsCustom)
             {
                 var clients = Context.Clients.Include(p => p.ClientInfo).Include(p => p.CustomNewStorage)
