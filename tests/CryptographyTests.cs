@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using ElvaLor.Enterprise.Cryptography.Certificate;
 using ElvaLor.Enterprise.Cryptography.Cipher;
@@ -85,6 +87,8 @@ namespace ElvaLor.Enterprise.Tests
 
             Assert.Null(CertificateStorage.LoadCertificateFromFile(file, "wrong password"));
             Assert.Null(CertificateStorage.LoadCertificateFromFile(file + ".missing", "pem-Passw0rd"));
+            // the machine store is not writable here: storing says so instead of passing for done
+            Assert.ThrowsAny<CryptographicException>(() => CertificateStorage.StoreCertificate(client, StoreName.My));
         }
     }
 }

@@ -24,8 +24,7 @@ namespace ElvaLor.Enterprise.Cryptography.Certificate
         #region Windows Storage
 
         /// <summary>
-        /// Failures to open or add are logged and swallowed, so the caller cannot tell whether the
-        /// certificate was stored.
+        /// Failures to open or add are logged and thrown on to the caller.
         /// </summary>
         public static void SaveToWindowStorage(X509Certificate2 certificate, StoreLocation storeLocation, StoreName storeName)
         {
@@ -38,6 +37,7 @@ namespace ElvaLor.Enterprise.Cryptography.Certificate
             catch (Exception e)
             {
                 Logger.Error(e, "Can not store certificate");
+                throw;
             }
             finally
             {
@@ -48,7 +48,7 @@ namespace ElvaLor.Enterprise.Cryptography.Certificate
 
         /// <summary>
         /// Returns the first match or null; exceptions from Open or Find propagate to the caller,
-        /// unlike the save path.
+        /// as on the save path.
         /// </summary>
         public static X509Certificate2 LoadFromWindowsStorageByThumbprint(string thumbprint, StoreLocation storeLocation,
             StoreName storeName, bool validOnly)
