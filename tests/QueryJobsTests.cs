@@ -101,6 +101,9 @@ namespace ElvaLor.Enterprise.Tests
                 db.SettingsEventsInfoes.Add(new SettingsEventExInfo { Event = settings, SettingName = "SettingsName", SettingValue = "Strict" });
                 db.InfectedPaths.Add(new InfectedPath { Event = scan, Path = "C:\\Temp", InfectedFiles = new List<InfectedFile> { new InfectedFile { Name = "eicar.com", Virus = "EICAR-Test" } } });
                 db.SaveChanges();
+                // a rewritten row moves in the table; the pages keep the events' order
+                settings.OccurrenceTime = settings.OccurrenceTime.AddMinutes(-1);
+                db.SaveChanges();
             }
             DatabaseFixture.CreateAccount(name, DatabaseFixture.AdminHash, EntitiesResources.NewAdminRoleName);
             var session = await server.Login(name);
@@ -109,7 +112,7 @@ namespace ElvaLor.Enterprise.Tests
 
             var events = (await LongOp(session, "api/events/filteredevents", "api/events/trackedop"))
                 .Where(e => (string)e["ClientGUID"] == agent.GUID.ToString()).ToList();
-            Assert.Equal(2, events.Count);
+            Assert.Equal(new[] { settings.Message, scan.Message }, events.Select(e => (string)e["Message"]));
             Assert.Equal("Strict", (string)events.Single(e => (string)e["Message"] == settings.Message)["PrintDesc"]);
             Assert.Equal("VirusScanEvent", (string)events.Single(e => (string)e["Message"] == scan.Message)["EventType"]);
 
@@ -148,15 +151,21 @@ namespace ElvaLor.Enterprise.Tests
         public async Task EventLogQueryGivesTheCallersVisibleRecords()
         {
             var agent = DatabaseFixture.AddAgent();
-            string message = Unique("logon");
+            string message = Unique("logon"), later = Unique("logoff");
             using (var db = new LogEntities(false))
             {
-                db.EventLogs.Add(new EventLog { ClientID = agent.ID, Channel = "Security", EventID = 4624, Level = "Information", OccurrenceTime = DateTime.UtcNow, TimeZoneBias = 180, Message = message });
+                var first = new EventLog { ClientID = agent.ID, Channel = "Security", EventID = 4624, Level = "Information", OccurrenceTime = DateTime.UtcNow, TimeZoneBias = 180, Message = message };
+                db.EventLogs.AddRange(first, new EventLog { ClientID = agent.ID, Channel = "Security", EventID = 4634, Level = "Information", OccurrenceTime = DateTime.UtcNow, Message = later });
+                db.SaveChanges();
+                // a rewritten row moves in the table; the pages keep the records' order
+                first.OccurrenceTime = first.OccurrenceTime.AddMinutes(-1);
                 db.SaveChanges();
             }
             var session = await server.Login();
 
-            var record = (await LongOp(session, "api/eventlog/filter", "api/eventlog/TrackedOp")).Single(e => (string)e["Message"] == message);
+            var records = (await LongOp(session, "api/eventlog/filter", "api/eventlog/TrackedOp")).Where(e => (string)e["ClientGUID"] == agent.GUID.ToString()).ToList();
+            Assert.Equal(new[] { message, later }, records.Select(e => (string)e["Message"]));
+            var record = records[0];
             Assert.Equal((agent.GUID.ToString(), agent.Name, 4624, 180), ((string)record["ClientGUID"], (string)record["ClientName"], (int)record["EventID"], (int)record["TimeZoneBias"]));
             Assert.DoesNotContain(await LongOp(await ChildUnitOperator(), "api/eventlog/filter", "api/eventlog/TrackedOp"), e => (string)e["Message"] == message);
 
@@ -172,14 +181,28 @@ namespace ElvaLor.Enterprise.Tests
         {
             string name = Unique("auditor");
             DatabaseFixture.CreateAccount(name, DatabaseFixture.AdminHash, EntitiesResources.NewAdminRoleName);
+            await server.Login(name);
+            await server.Login(name);
             var session = await server.Login(name);
 
-            // the login is recorded by the security-events worker within a second or so
-            JToken login = null;
-            for (int i = 0; i < 20 && login == null; i++, await Task.Delay(250))
-                login = (await LongOp(session, "api/secevent/filteredevents", "api/secevent/trackedop"))
-                    .FirstOrDefault(e => (string)e["EventAccountName"] == name && (int)e["Action"] == (int)SecurityEventAction.Login);
-            Assert.NotNull(login);
+            // the logins are recorded by the security-events worker within a second or so
+            var logins = new List<JToken>();
+            for (int i = 0; i < 20 && logins.Count < 3; i++, await Task.Delay(250))
+                logins = (await LongOp(session, "api/secevent/filteredevents", "api/secevent/trackedop"))
+                    .Where(e => (string)e["EventAccountName"] == name && (int)e["Action"] == (int)SecurityEventAction.Login).ToList();
+            Assert.Equal(3, logins.Count);
+
+            // a rewritten row moves in the table; the pages keep the events' order
+            int oldest = logins.Min(e => (int)e["ID"]);
+            using (var db = new LogEntities(false))
+            {
+                var rewritten = db.SecurityEvents.Single(e => e.ID == oldest);
+                rewritten.OccurenceTime = rewritten.OccurenceTime.AddMinutes(-1);
+                db.SaveChanges();
+            }
+            var ids = (await LongOp(session, "api/secevent/filteredevents", "api/secevent/trackedop")).Select(e => (int)e["ID"]).ToList();
+            Assert.Contains(oldest, ids);
+            Assert.Equal(ids.OrderBy(id => id), ids);
 
             Assert.Equal(HttpStatusCode.OK, (await server.Send(session, HttpMethod.Get, $"api/secevent/abortop/{Guid.NewGuid()}")).StatusCode);
         }

@@ -184,7 +184,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 				// Only for allowed clients
 				using var context = new LogEntities(false);
 				var dbEvents = context.EventLogs.Where(e => allowedClients.Contains(e.ClientID))
-									  .Skip(dto.FromId).Take(dto.Count)
+									  .OrderBy(e => e.ID).Skip(dto.FromId).Take(dto.Count)
 									  .ToList();
 
 				// A missing client gives null from SingleOrDefault. With no clients at all, events
@@ -221,7 +221,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
 				// Only for allowed clients
 				using var context = new LogEntities(false);
 				var dbEvents = context.EventLogs.Where(e => allowedClients.Contains(e.ClientID))
-									  .Skip(dto.FromId).Take(dto.Count)
+									  .OrderBy(e => e.ID).Skip(dto.FromId).Take(dto.Count)
 									  .ToList();
 				var clients = context.Clients.Include(p => p.OrganizationUnit).ToList();
 				// Use client information from DB - to build event

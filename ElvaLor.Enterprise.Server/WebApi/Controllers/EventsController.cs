@@ -195,6 +195,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                 using var context = new LogEntities(false);
                 var events = context.Events
                     .Where(e => allowedClients.Contains(e.ClientID))
+                    .OrderBy(e => e.ID)
                     .Skip(dto.FromId)
                     .Take(dto.Count)
                     .ToList();
@@ -232,6 +233,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                 using var context = new LogEntities(false);
                 var events = context.Events
                     .Where(e => allowedClients.Contains(e.ClientID))
+                    .OrderBy(e => e.ID)
                     .Skip(dto.FromId)
                     .Take(dto.Count)
                     .ToList();
@@ -305,7 +307,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                 var clients = context.Clients.Include(p => p.OrganizationUnit).ToList();
                 if (dto.EventsTable)
                 {
-                    var events = context.Events.Where(e => allowedClients.Contains(e.ClientID)).Skip(dto.FromId).Take(dto.Count).ToList()
+                    var events = context.Events.Where(e => allowedClients.Contains(e.ClientID)).OrderBy(e => e.ID).Skip(dto.FromId).Take(dto.Count).ToList()
                         .Select(p => FullEvent.FromEventAndClient(p, clients.SingleOrDefault(c => c.ID == p.ClientID))).ToList();
                     ProcessChangingSettingsEvents(events);
                     result.AddRange(events);
@@ -314,13 +316,13 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                 if (dto.SecurityEventsTable)
                 {
                     var helper = new CascadeAccessHelper(context);
-                    result.AddRange(context.SecurityEvents.Include(se => se.OrganizationUnit).ToList()
+                    result.AddRange(context.SecurityEvents.Include(se => se.OrganizationUnit).OrderBy(se => se.ID).ToList()
                         .Where(se => helper.CheckSecEventAccess(orgUnitId, se).CanView).Skip(dto.FromId).Take(dto.Count));
                 }
 
                 if (dto.EventLogsTable)
                 {
-                    result.AddRange(context.EventLogs.Where(e => allowedClients.Contains(e.ClientID)).Skip(dto.FromId).Take(dto.Count).ToList()
+                    result.AddRange(context.EventLogs.Where(e => allowedClients.Contains(e.ClientID)).OrderBy(e => e.ID).Skip(dto.FromId).Take(dto.Count).ToList()
                         .Select(p => FullEventLog.FromEventLogAndClient(p, clients.SingleOrDefault(c => c.ID == p.ClientID))));
                 }
             }

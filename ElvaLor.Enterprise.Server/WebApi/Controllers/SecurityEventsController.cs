@@ -75,6 +75,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                 // only: FromId 20 with Count 10 returns the 21st to 30th viewable events.
                 res = context.SecurityEvents
                     .Include(se => se.OrganizationUnit)
+                    .OrderBy(se => se.ID)
                     .ToList()
                     .Where( se => helper.CheckSecEventAccess(orgUnitId, se).CanView)
                     .Skip(dto.FromId)
@@ -102,6 +103,7 @@ namespace ElvaLor.Enterprise.Server.WebApi.Controllers
                 var helper = new CascadeAccessHelper(context);
                 res = context.SecurityEvents
                     .Include(se => se.OrganizationUnit)
+                    .OrderBy(se => se.ID)
                     .ToList()
                     .Where( se => helper.CheckSecEventAccess(orgUnitId, se).CanView)
                     .Skip(dto.FromId)
